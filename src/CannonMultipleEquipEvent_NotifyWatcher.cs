@@ -1,0 +1,15 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// Runs Equip on the scene component, passing the flag straight through as isEquip.
+	/// </summary>
+	public class CannonMultipleEquipEvent_NotifyWatcher : AEvent<int,bool>
+	{
+		public override void Run(int batteryId, bool isUnLock)
+		{
+			Game.Scene.GetComponent<CannonMultipleComponent>().Equip(batteryId,isUnLock);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+	/// <summary>
+	/// Load hook pairing a handled Type() with an untyped Run.
+	/// </summary>
+	public interface ILoadSystem
+	{
+		System.Type Type();
+		void Run(object o);
+	}
+}
