@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BDFramework;
 using BDFramework.DataListener;
 using BDFramework.ResourceMgr;
 using BDFramework.UFlux;
 using BDFramework.UI;
 using Google.Protobuf.Collections;
-using Model;
 using Lean.Pool;
 using ETModel;
 using UnityEngine;

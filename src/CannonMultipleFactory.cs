@@ -3,7 +3,6 @@ using System.Collections;
 using System.Text;
 using DG.Tweening;
 using ETModel;
-using ETModel.Mgr;
 using Lean.Pool;
 using TMPro;
 using UnityEngine;

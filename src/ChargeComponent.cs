@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using BDFramework.DataListener;
 using ETModel;
-using TEngine;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,5 +1,4 @@
 using ETModel;
-using TEngine;
 using BDFramework.DataListener;
 
 namespace ETHotfix

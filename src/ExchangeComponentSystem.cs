@@ -2,7 +2,6 @@ using System.Linq;
 using BDFramework.DataListener;
 using ETModel;
 using Google.Protobuf.Collections;
-using TEngine;
 using UnityEngine;
 
 namespace ETHotfix

@@ -5,10 +5,8 @@ using BDFramework.UFlux;
 using BDFramework.UI;
 using DG.Tweening;
 using ETModel;
-using ETModel.Mgr;
 using Google.Protobuf.Collections;
 using Lean.Pool;
-using TEngine;
 using UnityEngine;
 using UnityEngine.UI; 
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using BDFramework.Core.Event;
-using BDFramework.UFlux.Component;
 using System.Collections.Generic;
 using ETModel;
 using BDFramework.Mgr;

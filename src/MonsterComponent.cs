@@ -52,7 +52,7 @@ namespace ETHotfix
                     IEnumeratorTool.StartCoroutine(OnMonsterDead(monster, false, IsAutoAttack));
                 }
                 Google.Protobuf.Collections.RepeatedField<Monster> data = o as Google.Protobuf.Collections.RepeatedField<Monster>;
-                Debug.Log("收到自动刷新怪物消息。。。。Msg.AutoRefreshMonster:" + data.count);
+                Debug.Log("收到自动刷新怪物消息。。。。Msg.AutoRefreshMonster:" + data.Count);
                 foreach (var item in data)
                 {
                     GameObject obj = BResources.Load<GameObject>(item.PrefabName);

@@ -53,7 +53,7 @@ namespace ETHotfix
         /// </summary>
         /// <param name="step"></param>
         /// <param name="gameObject"></param>
-        public void SetStepGameObjectAndAction(int step, GameObject gameObject, System.Action action)
+        public void SetStepGameObjectAndAction(int step, GameObject gameObject, System.Action action = null)
         {
             // The first registration for a step wins; later calls with the same step are ignored
             // rather than replacing the object or action.

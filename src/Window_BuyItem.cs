@@ -3,7 +3,6 @@ using BDFramework.ResourceMgr;
 using BDFramework.UFlux;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Playables;
 using BDFramework.UI;
 using Google.Protobuf;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Asset.Config;
 using BDFramework.DataListener;
 using BDFramework.ResourceMgr;
 using BDFramework.UFlux;

@@ -1,15 +1,9 @@
-using BDFramework.Core.Tools;
-using UnityEngine.Events;
 using BDFramework.DataListener;
-using BDFramework.Gm;
 using BDFramework.ResourceMgr;
-using BDFramework.Sql;
 using BDFramework.UFlux;
 using BDFramework.UI;
 using DG.Tweening;
-using ET;
 using ETModel;
-using ExcelConfig;
 using Google.Protobuf.Collections;
 using LitJson;
 using System;
@@ -17,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 namespace ETHotfix

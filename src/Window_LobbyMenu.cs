@@ -9,7 +9,6 @@ using Spine;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
-using Msg = ETModel.Msg;
 using TMPro;
 
 namespace ETHotfix

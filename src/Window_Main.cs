@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BDFramework;
 using BDFramework.DataListener;
 using BDFramework.Mgr;
 using BDFramework.UFlux;

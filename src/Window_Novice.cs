@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using BDFramework.UI;
-using BDFramework;
-using UnityEngine.EventSystems;
 using BDFramework.UFlux;
 using BDFramework.DataListener;
 using BDFramework.Mgr;
@@ -67,7 +65,7 @@ namespace ETHotfix
                 }
                 //开始下一个语音
                 SoundComponent.Instance.PlayClip("Prefabs/Audio/step"+step,1f);
-                var mapDataListenerServer = DataListenerServer.GetService(EnumDefine.DataListenerName.ChangeWindow);
+                var mapDataListenerServer = DataListenerServer.GetService("ChangeWindow");
                 // The mask shader's _Center and _SliderX/_SliderY must be written before the
                 // listener is added, because IsInClickArea reads them back from the same material.
                 SetClickArea(int.Parse(step), trans.Find("BackGround"),false);
@@ -117,9 +115,9 @@ namespace ETHotfix
                             {
                                 //修改自动攻击的状态
                                 //添加自动攻击是否开启的监听
-                                DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer,EnumDefine.Msg.AutoAttackChange);
+                                DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer,Msg.AutoAttackChange);
                                 //发送自动攻击的状态
-                                DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer,EnumDefine.Msg.AutoAttackChange,true,true);
+                                DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer,Msg.AutoAttackChange,true,true);
                                 Close();
                                 NoviceComponent.Instance.ShowNoviceStep(5);
                             }
@@ -132,11 +130,11 @@ namespace ETHotfix
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
                                 Close();
-                                DataListenerTools.AddData(mapDataListenerServer, EnumDefine.Msg.ChangeWindow);
+                                DataListenerTools.AddData(mapDataListenerServer, Msg.ChangeWindow);
                                 // The value 8 is passed through the ChangeWindow listener service;
                                 // windows such as Window_Pocket compare this value against their
                                 // own WinEnum value.
-                                DataListenerTools.SetData(mapDataListenerServer, EnumDefine.Msg.ChangeWindow, 8, true);
+                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, 8, true);
                                 SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
                             }
                             else
@@ -147,7 +145,7 @@ namespace ETHotfix
                         case 6:
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
-                                ManagerBase<UIManager, UIAttribute>.Inst.CloseWindow(EnumDefine.WinEnum.Win_Battery);
+                                ManagerBase<UIManager, UIAttribute>.Inst.CloseWindow(WinEnum.Win_Battery);
                                 Close();
                                 // The equip request is sent after this window and the battery
                                 // window are closed, and only then does the tutorial move to step
@@ -165,10 +163,10 @@ namespace ETHotfix
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
                                 Close();
-                                DataListenerTools.AddData(mapDataListenerServer, EnumDefine.Msg.ChangeWindow);
+                                DataListenerTools.AddData(mapDataListenerServer, Msg.ChangeWindow);
                                 // Works like step 5, but passes 11 through ChangeWindow. This step
                                 // does not move the tutorial on by itself.
-                                DataListenerTools.SetData(mapDataListenerServer, EnumDefine.Msg.ChangeWindow, 11, true);
+                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, 11, true);
                                 SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
                             }
                             else
@@ -180,7 +178,7 @@ namespace ETHotfix
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
                                 ManagerBase<UIManager, UIAttribute>.Inst.CloseWindow(
-                                    EnumDefine.WinEnum.Win_CannonMultiple);
+                                    WinEnum.Win_CannonMultiple);
                                 Close();
                                 //修改子弹倍率
                                 var cannonmultipleCM =
@@ -206,7 +204,7 @@ namespace ETHotfix
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
                                 Close();
-                                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(EnumDefine.WinEnum.Win_RedPocket);
+                                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(WinEnum.Win_RedPocket);
                             }
                             else
                             {
@@ -229,7 +227,7 @@ namespace ETHotfix
                             if (IsInClickArea(trans.Find("BackGround"),false))
                             {
                                 Close();
-                                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(EnumDefine.WinEnum.Win_Exchange);
+                                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(WinEnum.Win_Exchange);
                                 SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
                             }
                             else
@@ -271,7 +269,7 @@ namespace ETHotfix
                             break;
                         case 17:
                             Close();
-                            ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(EnumDefine.WinEnum.Win_Help);
+                            ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(WinEnum.Win_Help);
                             // Step 17 is the last step: it opens help and does not request any
                             // further step.
                             BDebug.Log("新手引导结束","red");

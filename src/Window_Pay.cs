@@ -48,7 +48,7 @@ namespace ETHotfix
 
             //添加支付回掉
             DataListenerTools.AddListener<Actor_PayNewOrder>(DataListenerComponent.Instance.ProtoDataListenerServer,
-                EnumDefine.Msg.PayNewOrder, (p =>
+                Msg.PayNewOrder, (p =>
                 {
                     // On success the order id is saved per user, so the result can be queried
                     // after returning from the external payment page.
@@ -120,7 +120,7 @@ namespace ETHotfix
 
             DataListenerTools.AddListener<Actor_QueryChargeOrder>(
                 DataListenerComponent.Instance.ProtoDataListenerServer,
-                EnumDefine.Msg.QueryChargeOrder, OnQueryChargeOrder);
+                Msg.QueryChargeOrder, OnQueryChargeOrder);
         }
 
         private void OnAliPayCallbackHotFix(string obj)
@@ -191,7 +191,7 @@ namespace ETHotfix
             {
                 Debug.Log("已掉线，弹窗");
                 Close();
-                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(EnumDefine.WinEnum.Win_Popout, true, UILayer.Top);
+                ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(WinEnum.Win_Popout, true, UILayer.Top);
                 UIMessageData data = new UIMessageData(WinMsg.OffLineInfo, "");
                 ManagerBase<UIManager, UIAttribute>.Inst.SendMessage(WinEnum.Win_Popout, data);
                 return;
@@ -236,9 +236,9 @@ namespace ETHotfix
             else
             {
                 DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer,
-                    EnumDefine.Msg.ReGetUserInfo);
+                    Msg.ReGetUserInfo);
                 DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer,
-                    EnumDefine.Msg.ReGetUserInfo, "", true);
+                    Msg.ReGetUserInfo, "", true);
                 PlayerPrefs.DeleteKey("LastChargeOrderId_" + UserComponent.Instance.User.UserId);
                 Close();
             }

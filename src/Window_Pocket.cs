@@ -2,7 +2,6 @@ using UnityEngine;
 using BDFramework.UI;
 using BDFramework.UFlux;
 using BDFramework.DataListener;
-using BDFramework;
 using BDFramework.Mgr;
 using ETModel;
 using UnityEngine.UI;
@@ -41,8 +40,8 @@ namespace ETHotfix
             base.Init();
             //添加切换面板监听
             DataListenerTools.AddListener(
-                DataListenerServer.GetService(EnumDefine.DataListenerName.ChangeWindow),
-                EnumDefine.Msg.ChangeWindow,OnChangeWindowListener);
+                DataListenerServer.GetService("ChangeWindow"),
+                Msg.ChangeWindow,OnChangeWindowListener);
             //item信息图
             ItemBtnDic = new System.Collections.Generic.Dictionary<int, Button>();
             ItemBtnDic.Add(101, ItemBtn_101);
@@ -56,7 +55,7 @@ namespace ETHotfix
                 // to the popout.
                 item.Value.onClick.AddListener((() =>
                 {
-                    ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(EnumDefine.WinEnum.Win_Popout, true,
+                    ManagerBase<UIManager, UIAttribute>.Inst.ShowWindow(WinEnum.Win_Popout, true,
                         UILayer.Top);
                     UIMessageData data = new UIMessageData(WinMsg.ItemInfoMessage, item.Key.ToString());
                     ManagerBase<UIManager, UIAttribute>.Inst.SendMessage(WinEnum.Win_Popout, data);
@@ -66,7 +65,7 @@ namespace ETHotfix
 
             // The bag reply replaces the whole cached item list before the counts are redrawn.
             DataListenerTools.AddListener<Google.Protobuf.Collections.RepeatedField<ItemInfo>>(
-                DataListenerComponent.Instance.ProtoDataListenerServer, EnumDefine.Msg.AllBagInfo,
+                DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AllBagInfo,
                 (p =>
                 {
                     BagComponent.Instance.ItemInfos = p;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BDFramework;
 using BDFramework.DataListener;
 using BDFramework.Mgr;
 using BDFramework.ResourceMgr;

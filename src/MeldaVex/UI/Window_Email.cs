@@ -1,4 +1,3 @@
-using BDFramework;
 using BDFramework.DataListener;
 using BDFramework.Mgr;
 using BDFramework.UFlux;
