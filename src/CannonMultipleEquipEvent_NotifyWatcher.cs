@@ -5,6 +5,7 @@ namespace ETHotfix
 	/// <summary>
 	/// Runs Equip on the scene component, passing the flag straight through as isEquip.
 	/// </summary>
+	[Event("CannonMultipleEquip")]
 	public class CannonMultipleEquipEvent_NotifyWatcher : AEvent<int,bool>
 	{
 		public override void Run(int batteryId, bool isUnLock)

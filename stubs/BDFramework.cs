@@ -116,7 +116,7 @@ namespace BDFramework.DataListener
             DataListenerService service;
             if (!services.TryGetValue(name, out service))
             {
-                service = new DataListenerService(name);
+                service = new DataListenerService();
                 services[name] = service;
             }
             return service;
@@ -149,12 +149,9 @@ namespace BDFramework.DataListener
 
         private readonly Dictionary<string, Entry> data = new Dictionary<string, Entry>();
 
-        internal DataListenerService(string name)
+        internal DataListenerService()
         {
-            Name = name;
         }
-
-        public string Name { get; private set; }
 
         public void AddData(Enum key)
         {
@@ -211,11 +208,6 @@ namespace BDFramework.DataListener
         public void AddListener<T>(Enum key, Action<T> action, int order = 0)
         {
             Add(key, order, action, o => action(o == null ? default(T) : (T)o));
-        }
-
-        public void RemoveListener(Enum key, Action<object> action)
-        {
-            Remove(key, action);
         }
 
         public void RemoveListener<T>(Enum key, Action<T> action)

@@ -11,7 +11,7 @@ namespace Server
     /// One user's state. Gold and RedDiamond remember that they changed, so the server pushes
     /// the new totals after the request that changed them.
     /// </summary>
-    public class UserState
+    public partial class UserState
     {
         private long gold;
         private long redDiamond;
@@ -194,6 +194,11 @@ namespace Server
                     return;
                 case C2G_Login login:
                     output.Add(Login(client, login));
+                    if (((G2C_Login)output[0]).Error == 0)
+                    {
+                        OnLoggedInLobby(client.User, output);
+                        OnLoggedInPay(client.User, output);
+                    }
                     return;
             }
             UserState user = client.User;
@@ -246,8 +251,19 @@ namespace Server
                 case Actor_CannonMultipleEquip m:
                     output.Add(CannonMultipleEquip(user, m));
                     break;
+                default:
+                    bool handled = false;
+                    DispatchLobby(user, message, output, ref handled);
+                    DispatchPay(user, message, output, ref handled);
+                    break;
             }
         }
+
+        // The lobby windows' answers (GameLogicLobby.cs) and the pay ones (GameLogicPay.cs).
+        partial void OnLoggedInLobby(UserState user, List<IMessage> output);
+        partial void OnLoggedInPay(UserState user, List<IMessage> output);
+        partial void DispatchLobby(UserState user, IMessage message, List<IMessage> output, ref bool handled);
+        partial void DispatchPay(UserState user, IMessage message, List<IMessage> output, ref bool handled);
 
         /// <summary>
         /// A new response of a request's type by name (C2G_X -> G2C_X, X_C2G -> X_G2C), or null.
