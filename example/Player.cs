@@ -22,7 +22,11 @@ namespace Player
         /// </summary>
         public static void BuildScene()
         {
-            new GameObject("UIRoot").AddComponent<Canvas>();
+            // A camera canvas: the UI is drawn at the scale of a 10-unit-high view, so world
+            // objects are not under the buttons.
+            GameObject uiRoot = new GameObject("UIRoot");
+            uiRoot.AddComponent<Canvas>();
+            uiRoot.transform.localScale = Vector3.one * (10f / Screen.height);
             GameObject global = new GameObject("Global");
             global.AddComponent<GameSdkMgr>();
             global.AddComponent<Init>();
@@ -33,6 +37,8 @@ namespace Player
         /// </summary>
         public static void Frame(float seconds)
         {
+            // Continuations of the game's async code run on this thread, whoever called.
+            SynchronizationContext.SetSynchronizationContext(MainThreadSynchronizationContext.Instance);
             Engine.Tick(seconds);
         }
 

@@ -14,11 +14,12 @@ namespace ETHotfix
         {
             Session session = Entity as Session;
             KCPStateManage state = GetComponent<KCPStateManage>();
+            KCPLocalizationDispose localizationDispose = GetComponent<KCPLocalizationDispose>();
             state.State = session.IsDisposed ? KCPNetWorkState.Disconnectl : KCPNetWorkState.Connect;
             session.session.Disposed += s =>
             {
                 state.State = KCPNetWorkState.Disconnectl;
-                GetComponent<KCPLocalizationDispose>().OnDisconnect(session);
+                localizationDispose.OnDisconnect(session);
             };
         }
     }

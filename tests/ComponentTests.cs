@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using BDFramework.DataListener;
+using ETHotfix;
+using Google.Protobuf.Collections;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hotfix.Tests
+{
+    /// <summary>
+    /// The rules of the first commit's components, fed the way the program feeds them: pushed
+    /// messages through the dispatcher, data through the listener services.
+    /// </summary>
+    public class ComponentTests
+    {
+        private static DataListenerService Proto => DataListenerComponent.Instance.ProtoDataListenerServer;
+
+        private static void Push(object message)
+        {
+            ETHotfix.Game.EventSystem.Dispatch(SessionComponent.Instance.Session.session, message);
+        }
+
+        private static void LoggedInWithHeroes()
+        {
+            World.Login(World.NewAccount());
+            Assert.True(World.Until(() => MapHelper.BatteryInfos != null && World.Find("Battery1") != null));
+        }
+
+        [Fact]
+        public void BagCountsFollowThePushedBagAndLocalChanges()
+        {
+            DataListenerTools.SetData(Proto, Msg.AllBagInfo, new RepeatedField<ItemInfo> { new ItemInfo { ItemId = 101, Num = 2 } });
+            Assert.Equal(2, BagComponent.Instance.GetItemNumByItemId(101));
+            Assert.Equal(0, BagComponent.Instance.GetItemNumByItemId(102));
+
+            BagComponent.Instance.ItemNumChange(101, 3);
+            BagComponent.Instance.ItemNumChange(102, 1);
+            BagComponent.Instance.ItemNumChange(101, -4);
+            Assert.Equal(1, BagComponent.Instance.GetItemNumByItemId(101));
+            Assert.Equal(1, BagComponent.Instance.GetItemNumByItemId(102));
+        }
+
+        [Fact]
+        public void RedPacketTiersAndShotsFromThePushedProgress()
+        {
+            LoggedInWithHeroes();
+            // Two heroes in battle with a level-10 cannon: 20 damage a shot.
+            MapHelper.BatteryInfos = new RepeatedField<BatteryInfo>
+            {
+                new BatteryInfo { BatteryId = 1, IsInBattle = true, IsUnLock = true },
+                new BatteryInfo { BatteryId = 2, IsInBattle = true, IsUnLock = true },
+            };
+            MapHelper.CannonMultipleInfos = new RepeatedField<CannonMultipleInfo> { new CannonMultipleInfo { Level = 10, IsEquip = true } };
+            Actor_GetRedPocketProgress progress = new Actor_GetRedPocketProgress { UserHarm = 150 };
+            foreach (long condition in new long[] { 100, 200, 500 })
+            {
+                progress.RedPocketConfig.Add(new RedPocketConfigData { RedPocketCodition = condition, RedDiamondRewards = { 1000, 2000 } });
+            }
+            Push(progress);
+
+            RedPacketComponent red = RedPacketComponent.Instance;
+            Assert.Equal(0, red.GetCanGetRedPacketIndex());
+            Assert.True(red.IsIndexRedPacketCanGet(0));
+            Assert.False(red.IsIndexRedPacketCanGet(1));
+            Assert.Equal(3, red.GetNeedAttackCount());        // 50 left at 20 a shot: 3, not 2
+            Assert.Equal(18, red.GetNeedAttackCount(2));
+
+            red.Progress.UserHarm = 600;                       // past every tier
+            Assert.Equal(2, red.GetCanGetRedPacketIndex());
+            Assert.Equal(0, red.GetNeedAttackCount());         // clamped, not -5
+            Assert.Equal(-5, red.GetNeedAttackCount(2));
+        }
+
+        [Fact]
+        public void VipLevelIsTheLastTierPricedBelowTheCharge()
+        {
+            LoggedInWithHeroes();
+            Actor_GetServerConfig config = new Actor_GetServerConfig();
+            config.VipInfo.Add(new VipData { Level = 1, Price = 0 });
+            config.VipInfo.Add(new VipData { Level = 2, Price = 100 });
+            config.VipInfo.Add(new VipData { Level = 3, Price = 500 });
+            Push(config);
+
+            ChargeComponent charge = ChargeComponent.Instance;
+            Assert.Equal(0, charge.GetVipLevel(0));
+            Assert.Equal(1, charge.GetVipLevel(1));
+            Assert.Equal(1, charge.GetVipLevel(100));
+            Assert.Equal(2, charge.GetVipLevel(101));
+            Assert.Equal(3, charge.GetVipLevel(100000));
+        }
+
+        [Fact]
+        public void ItemGetSumsRepeatedIds()
+        {
+            ItemGetComponent.Instance.ShowItemGet(new RepeatedField<ItemInfo>
+            {
+                new ItemInfo { ItemId = 101, Num = 2 }, new ItemInfo { ItemId = 102, Num = 1 }, new ItemInfo { ItemId = 101, Num = 3 },
+            });
+            Assert.Equal("狂暴卡 X 5\n冰冻卡 X 1", World.Find("Window_Get/Content").GetComponent<Text>().text);
+            World.Do("click Window_Get/BtnClose");
+        }
+
+        [Fact]
+        public void APushedMessageReachesTheListenersOfItsKey()
+        {
+            LoggedInWithHeroes();
+            List<string> got = new List<string>();
+            DataListenerTools.AddListener<Actor_GetUserTask>(Proto, Msg.Task, m => got.Add("task"));
+            Push(new Actor_GetUserTask());
+            Push(new Actor_GetUserTask());
+            Assert.Equal(2, got.Count);
+        }
+
+        [Fact]
+        public void AnEventRunReachesItsWatcher()
+        {
+            LoggedInWithHeroes();
+            int before = CountHeroes("Hero4");
+            ETHotfix.Game.EventSystem.Run("BatteryLoadAll", new RepeatedField<BatteryInfo>
+            {
+                new BatteryInfo { BatteryId = 99, IsInBattle = true, IsUnLock = true, PrefabPath = "Hero4" },
+            });
+            Assert.Equal(before + 1, CountHeroes("Hero4"));
+        }
+
+        private static int CountHeroes(string prefab)
+        {
+            return UnityEngine.Engine.Roots.SelectMany(r => r.GetComponentsInChildren<UnityEngine.Transform>(true))
+                .Count(t => t.name == prefab + "(Clone)");
+        }
+    }
+}
