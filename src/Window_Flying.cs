@@ -30,6 +30,11 @@ namespace ETHotfix
 
         private void Fly(GameObject flying)
         {
+            // The login screen does not show this layer, so a tip opens it.
+            if (!IsOpen)
+            {
+                UIManager.Inst.ShowWindow(WinEnum.Win_Flying, true, UILayer.Top);
+            }
             flying.transform.SetParent(Transform, false);
             flying.transform.localPosition = Vector3.zero;
             flying.transform.DOLocalMove(new Vector3(0, 300, 0), 1.5f)
