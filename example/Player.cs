@@ -92,6 +92,7 @@ namespace Player
         /// </summary>
         public static float Command(string line, StringBuilder output)
         {
+            SynchronizationContext.SetSynchronizationContext(MainThreadSynchronizationContext.Instance);
             string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
             {

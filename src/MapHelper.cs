@@ -30,6 +30,15 @@ namespace ETHotfix
                 FlyingComponent.Instance.ShowTips(response.Message);
                 return;
             }
+            // A new match (a log in as another user) first takes the last match's heroes off the
+            // seats.
+            if (BatteryInfos != null)
+            {
+                foreach (BatteryInfo battery in BatteryInfos.Where(b => b.IsInBattle && b.IsUnLock))
+                {
+                    BatteryComponent.Instance.UnInBattle(battery);
+                }
+            }
             BatteryInfos = response.BatteryInfos;
             CannonMultipleInfos = response.CannonMultipleInfos;
             Game.EventSystem.Run("BatteryLoadAll", BatteryInfos);
@@ -48,6 +57,27 @@ namespace ETHotfix
         public static CannonMultipleInfo GetCannonMultipleInfoByWeapon(string weapon)
         {
             return CannonMultipleInfos?.FirstOrDefault(c => c.PrefabPath == weapon);
+        }
+
+        public static BatteryInfo GetBatteryInfo(long batteryId)
+        {
+            return BatteryInfos?.FirstOrDefault(b => b.BatteryId == batteryId);
+        }
+
+        /// <summary>
+        /// Marks the cannon equipped and the others not; returns it, or null when it is unknown.
+        /// </summary>
+        public static CannonMultipleInfo EquipCannonMultiple(long cannonMultipleId)
+        {
+            CannonMultipleInfo equiped = CannonMultipleInfos?.FirstOrDefault(c => c.CannonMultipleId == cannonMultipleId);
+            if (equiped != null)
+            {
+                foreach (CannonMultipleInfo c in CannonMultipleInfos)
+                {
+                    c.IsEquip = c == equiped;
+                }
+            }
+            return equiped;
         }
     }
 }

@@ -202,6 +202,7 @@ namespace ETHotfix
             {
                 var chargeOrderId = PlayerPrefs.GetString("LastChargeOrderId_" + UserComponent.Instance.User.UserId);
                 IsInGetChargeState = true;
+                LastChargeState = false;
                 IEnumeratorTool.StartCoroutine(QueryChargeOrderIEnumerator(chargeOrderId));
             }
         }

@@ -169,6 +169,8 @@ namespace BDFramework.DataListener
         }
 
         // Stores the value; calls the key's listeners when it changed or when isTriggerCallback is set.
+        // Values are compared as objects, so a boxed number is new each time (the menu buttons post
+        // the same window id again to close the window they opened); strings compare by text.
         public void SetData(Enum key, object value, bool isTriggerCallback = false)
         {
             Entry entry = GetEntry(key);
@@ -178,7 +180,7 @@ namespace BDFramework.DataListener
             {
                 changed = !ReferenceEquals(value, old);
             }
-            else if (value is ValueType || value is string)
+            else if (value is string)
             {
                 changed = !value.Equals(old);
             }

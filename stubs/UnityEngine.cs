@@ -775,6 +775,13 @@ namespace UnityEngine
                 }
                 foreach (string name in tokens.Skip(last + 1).Where(n => n != "Transform" && n != "RectTransform"))
                 {
+                    // "inactive" starts the node hidden; "_Name=1.5" is a float of its graphic's material.
+                    if (name == "inactive" || name.Contains('='))
+                    {
+                        if (name == "inactive") node.go.SetActive(false);
+                        else node.go.GetComponent<UI.Graphic>().material.SetFloat(name.Split('=')[0], float.Parse(name.Split('=')[1], CultureInfo.InvariantCulture));
+                        continue;
+                    }
                     node.go.AddComponent(ComponentType(name) ?? throw new InvalidDataException(file + ": unknown component type '" + name + "'"));
                 }
             }

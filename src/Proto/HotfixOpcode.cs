@@ -178,6 +178,9 @@ namespace ETHotfix
 	[Message(HotfixOpcode.OnlineRewardItem)]
 	public partial class OnlineRewardItem : IMessage {}
 
+	[Message(HotfixOpcode.TaskInfo)]
+	public partial class TaskInfo : IMessage {}
+
 	public static partial class HotfixOpcode
 	{
 		public const ushort C2G_Heartbeat = 10001;
@@ -235,5 +238,6 @@ namespace ETHotfix
 		public const ushort SignConfig = 10053;
 		public const ushort CardData = 10054;
 		public const ushort OnlineRewardItem = 10055;
+		public const ushort TaskInfo = 10056;
 	}
 }

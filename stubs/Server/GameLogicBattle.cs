@@ -115,6 +115,11 @@ namespace Server
             answer.CannonMultipleInfos.AddRange(user.Cannons.Select(c => c.Clone()));
             output.Add(answer);
             output.Add(new Actor_NewMonster { Monsters = { Spawn(user, false) } });
+            // The bag and the red-packet progress too: the item buttons show their counts, and
+            // the lobby's red-packet bar, which every attack redraws, needs the progress and the
+            // cannon list the answer gave.
+            output.Add(BagInfo(user));
+            output.Add(RedPocketProgress(user));
         }
 
         /// <summary>
@@ -227,6 +232,7 @@ namespace Server
                 user.Monster = null;
             }
             answer.BossActionPercent = (double)user.BossProgress / KillsForBoss;
+            LobbyOnHit(user, answer); // red packets, cat, pig, tasks (GameLogicLobby.cs)
             return answer;
         }
 

@@ -29,6 +29,12 @@ namespace Server
         // Relief: the gold given when an attack is refused for lack of gold, and how often a day.
         public long ReliefGold { get; set; } = 2000;
         public int ReliefMaxCount { get; set; } = 3;
+        // The pay platform stand-in: its loopback HTTP port (0 = any free port), game id and sign key.
+        public int PayPort { get; set; }
+        public string PayGameId { get; set; } = "2019";
+        public string PaySignKey { get; set; } = "SIGN_KEY_PLACEHOLDER";
+        // Seconds between two global messages pushed to every logged-in user.
+        public int GlobalMessageSeconds { get; set; } = 60;
 
         public static ServerSettings Load(string path)
         {
@@ -87,6 +93,7 @@ namespace Server
         private readonly ServerSettings settings;
         private readonly List<Connection> connections = new List<Connection>();
         private TcpListener listener;
+        private Timer globalTimer;
         private int nextConnectionId;
 
         public GameLogic Logic { get; }
@@ -111,6 +118,10 @@ namespace Server
             listener.Start();
             TcpListener current = listener;
             new Thread(() => AcceptLoop(current)) { IsBackground = true, Name = "server accept" }.Start();
+            Logic.Pay.Start();
+            Write("pay platform stand-in at " + Logic.Pay.ListAddress);
+            int period = settings.GlobalMessageSeconds * 1000;
+            globalTimer = new Timer(_ => PushGlobalMessage(), null, period, period);
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
@@ -118,6 +129,8 @@ namespace Server
         {
             listener?.Stop();
             listener = null;
+            Logic.Pay.Stop();
+            globalTimer?.Dispose();
             Connection[] all;
             lock (connections)
             {
@@ -126,6 +139,26 @@ namespace Server
             foreach (Connection connection in all)
             {
                 connection.Close();
+            }
+        }
+
+        /// <summary>
+        /// Pushes the logic's next global message to every logged-in user.
+        /// </summary>
+        public void PushGlobalMessage()
+        {
+            Actor_GlobalMessage message = new Actor_GlobalMessage { Info = Logic.NextGlobalMessage() };
+            Connection[] all;
+            lock (connections)
+            {
+                all = connections.ToArray();
+            }
+            foreach (Connection connection in all)
+            {
+                if (connection.Client.User != null)
+                {
+                    connection.Send(message);
+                }
             }
         }
 
@@ -226,7 +259,7 @@ namespace Server
                 }
             }
 
-            private void Send(ETHotfix.IMessage message)
+            public void Send(ETHotfix.IMessage message)
             {
                 byte[] body = ((Google.Protobuf.IMessage)message).ToByteArray();
                 ushort opcode = MessageTypes.GetOpcode(message.GetType());

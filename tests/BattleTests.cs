@@ -1,0 +1,370 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using BDFramework.DataListener;
+using ETHotfix;
+using Google.Protobuf.Collections;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hotfix.Tests
+{
+    /// <summary>
+    /// The battle as a new user plays it after logging in (monster, attacks, refresh, auto fight,
+    /// items, relief, heroes and cannons), then the server's battle rules on their own.
+    /// </summary>
+    public class BattleTests
+    {
+        private static string Text(string path)
+        {
+            return World.Find(path).GetComponent<Text>().text;
+        }
+
+        private static long Gold()
+        {
+            return long.Parse(Text("GoldCoinButton/num"));
+        }
+
+        /// <summary>
+        /// Logs in as a new user and waits for the match's first monster and the bag.
+        /// </summary>
+        private static UserState Start()
+        {
+            string account = World.NewAccount();
+            object bag = BagComponent.Instance?.ItemInfos;
+            World.Login(account);
+            UserState user = World.Server.Logic.FindUser(account);
+            DataListenerService monsters = DataListenerServer.GetService("AutoRefreshMonster");
+            Assert.True(World.Until(() => BagComponent.Instance.ItemInfos != bag && user.Monster != null
+                && monsters.GetData<RepeatedField<Monster>>(Msg.AutoRefreshMonster)?.Any(m => m.MonsterId == user.Monster.MonsterId) == true
+                && Text("MonsterName") == user.Monster.Name), "the first monster");
+            return user;
+        }
+
+        /// <summary>
+        /// Gives the current monster HP enough for many attacks, so no kill gets in between.
+        /// </summary>
+        private static void Toughen(UserState user)
+        {
+            user.Monster.HP = user.MonsterHpLeft = 1000000;
+        }
+
+        private static bool Tipped(string text)
+        {
+            return World.Until(() => World.Screen("Window_Flying").Contains(text));
+        }
+
+        [Fact]
+        public void AMonsterAppearsWithItsRewardAFullHpBarAndHeroesOnTheSeats()
+        {
+            UserState user = Start();
+            Assert.Equal((user.Monster.Level * 10 * 1).ToString(), Text("Function/GoldCoin/Sum"));
+            Assert.Equal(1f, World.Find("HPbar/Fill Area/Fill").GetComponent<Image>().fillAmount);
+            Assert.NotNull(World.Find("HeroET/Hero1(Clone)"));
+            Assert.NotNull(World.Find("Batterys(Clone)"));
+        }
+
+        [Fact]
+        public void TappingTheMonsterHitsItAndKillingItPaysTheReward()
+        {
+            UserState user = Start();
+            long gold = Gold();
+            long cost = GameLogic.AttackCost(user);
+            user.Monster.HP = user.MonsterHpLeft = 3 * cost * GameLogic.DamagePerCost; // no kill by the first hit, crit or not
+            World.Do("tap body");
+            Assert.True(World.Until(() => user.MonsterHpLeft < user.Monster.HP && Gold() == gold - cost));
+            Assert.True(World.Until(() => World.Find("DamageText(Clone)") != null));
+            Assert.Equal((float)user.MonsterHpLeft / user.Monster.HP, World.Find("HPbar/Fill Area/Fill").GetComponent<Image>().fillAmount, 3);
+
+            long killed = user.Monster.MonsterId;
+            long reward = GameLogic.KillReward(user, user.Monster);
+            for (int i = 0; i < 50 && user.Monster != null && user.Monster.MonsterId == killed; i++)
+            {
+                World.Do("tap body");
+                World.Frames(0.1f);
+            }
+            Assert.True(World.Until(() => Text("GameInfo/1/Sum").EndsWith("击杀怪物</color>金币+" + reward)));
+            Assert.True(World.Until(() => World.Find("gold(Clone)") != null), "coins fly");
+            Assert.True(World.Until(() => Gold() == user.Gold));
+            Assert.True(World.Until(() => user.Monster != null && user.Monster.MonsterId != killed && Text("MonsterName") == user.Monster.Name));
+        }
+
+        [Fact]
+        public void FlushBringsNewMonstersAndACountdownThatRefusesAgain()
+        {
+            UserState user = Start();
+            long first = user.Monster.MonsterId;
+            World.Do("click FlushButton");
+            Assert.True(World.Until(() => user.Monster.MonsterId != first && Text("MonsterName") == user.Monster.Name));
+            Assert.Matches("^00:(30|29)$", Text("FlushButton/FlushText"));
+            long second = user.Monster.MonsterId;
+            World.Do("click FlushButton");
+            Assert.True(Tipped("还找到新的怪物，稍后在试哦~"));
+            World.Frames(0.5f);
+            Assert.Equal(second, user.Monster.MonsterId);
+        }
+
+        [Fact]
+        public void AutoFightAttacksEveryHalfSecondUntilSwitchedOff()
+        {
+            UserState user = Start();
+            Toughen(user);
+            long hp = user.MonsterHpLeft;
+            long damage = GameLogic.AttackCost(user) * GameLogic.DamagePerCost;
+            World.Do("click AutoFightButton");
+            World.Frames(2f);
+            World.Do("click AutoFightButton");
+            World.Frames(0.3f);
+            long hits = (hp - user.MonsterHpLeft) / damage; // crits count double
+            Assert.InRange(hits, 4, 10);
+            long left = user.MonsterHpLeft;
+            World.Frames(1.5f);
+            Assert.Equal(left, user.MonsterHpLeft);
+        }
+
+        [Fact]
+        public void FrenzyWithNoneOffersToBuyAndWithOneSpeedsUpTheAttacks()
+        {
+            UserState user = Start();
+            World.Do("click FrenzyButton");
+            Assert.True(Tipped("道具不足，请兑换后使用"));
+            Assert.True(World.Until(() => World.Find("Window_BuyItem") != null && Text("Window_BuyItem/Body/ItemInfo/Name") == "狂暴卡"));
+            World.Do("click Window_BuyItem/Head/btnClose");
+
+            user.AddItem(GameLogic.ItemFrenzy, 1);
+            World.Do("click PocketButton"); // the bag window asks for the bag
+            Assert.True(World.Until(() => Text("FrenzyButton/Num") == "1"));
+            World.Do("click MainButton");
+            Toughen(user);
+            World.Do("click FrenzyButton");
+            Assert.True(World.Until(() => Text("FrenzyButton/Num") == "0" && World.Find("KuangBao") != null));
+            Assert.Equal("30", Text("FrenzyButton/CoolDownTime/Time"));
+            long hp = user.MonsterHpLeft;
+            World.Frames(1f);
+            long hits = (hp - user.MonsterHpLeft) / (GameLogic.AttackCost(user) * GameLogic.DamagePerCost);
+            Assert.InRange(hits, 6, 20); // 0.125 s apart instead of 0.5
+        }
+
+        [Fact]
+        public void FreezeSwordAndSummonDoWhatTheyAre()
+        {
+            UserState user = Start();
+            user.AddItem(GameLogic.ItemFreeze, 1);
+            user.AddItem(GameLogic.ItemSword, 1);
+            user.AddItem(GameLogic.ItemSummonBoss, 1);
+            World.Do("click PocketButton");
+            Assert.True(World.Until(() => Text("BossButton/Num") == "1"));
+            World.Do("click MainButton");
+
+            World.Do("click FrozenButton");
+            Assert.True(World.Until(() => Text("FrozenButton/Num") == "0" && World.Find("BingDong") != null));
+            Assert.Equal("30", Text("FrozenButton/CoolDownTime/Time"));
+
+            Toughen(user);
+            long hp = user.MonsterHpLeft;
+            World.Do("click BoomButton");
+            Assert.True(World.Until(() => Text("BoomButton/Num") == "0"));
+            Assert.Equal(GameLogic.AttackCost(user) * GameLogic.DamagePerCost * GameLogic.SwordTimes, hp - user.MonsterHpLeft);
+
+            World.Do("click BossButton");
+            Assert.True(World.Until(() => user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name && World.Find("HpBarInfo/Boss") != null));
+            Assert.Matches("^(60|59)$", Text("Boss/Time/TimeNum"));
+            AudioSource bossMusic = GameObject.Find("Sound").GetComponents<AudioSource>().First(s => s.clip != null && s.clip.name.EndsWith("bossbg"));
+            Assert.True(bossMusic.isPlaying);
+        }
+
+        [Fact]
+        public void AnAttackWithoutGoldIsRefusedAndReliefIsGiven()
+        {
+            UserState user = Start();
+            user.Gold = 0;
+            World.Do("tap body");
+            Assert.True(Tipped("金币不足，无法攻击"));
+            Assert.True(World.Until(() => World.Find("Window_ReliefGold") != null));
+            Assert.Equal("金币 X 2000", Text("Window_ReliefGold/Gold"));
+            Assert.Contains("当前已领</color><color=#FFFF00> 1 </color>", Text("Window_ReliefGold/Tips"));
+            Assert.Contains("今日可领</color><color=#FFFF00> 3 </color>", Text("Window_ReliefGold/Tips"));
+            Assert.True(World.Until(() => Gold() == 2000));
+            World.Do("click Window_ReliefGold/BtnClose");
+        }
+
+        [Fact]
+        public void HeroInfoAndTheBatteryAndCannonWindowsChangeTheTeam()
+        {
+            UserState user = Start();
+            World.Do("tap Hero1(Clone)");
+            Assert.True(World.Until(() => World.Find("Window_HeroInfos") != null));
+            Assert.Equal("Hero1", Text("Window_HeroInfos/Name"));
+            Assert.Equal("已上阵", Text("Window_HeroInfos/State"));
+            World.Do("click Window_HeroInfos/BtnClose");
+
+            World.Do("click BatteryButton");
+            Assert.True(World.Until(() => World.Find("Window_Battery") != null));
+            Assert.Equal("未解锁", Text("Window_Battery/List/Hero3/State"));
+            World.Do("click Hero2/InBattleButton");
+            Assert.True(World.Until(() => Text("Window_Battery/List/Hero2/State") == "已上阵"));
+            Assert.True(World.Until(() => World.Find("HeroET/Hero2(Clone)") != null));
+            Assert.Equal((user.Monster.Level * 10 * 2).ToString(), Text("Function/GoldCoin/Sum"));
+            World.Do("click BatteryButton");
+            Assert.True(World.Until(() => World.Find("Window_Battery") == null));
+
+            World.Do("click CannonMultipleButton");
+            Assert.True(World.Until(() => World.Find("Window_CannonMultiple") != null));
+            Assert.Equal("10倍 已装备", Text("Content/Item1/DmgText"));
+            World.Do("click Content/Item3");
+            Assert.True(World.Until(() => Text("Function/GoldCoin/Sum") == (user.Monster.Level * 50 * 2).ToString()));
+            Assert.Equal("50倍 已装备", Text("Content/Item3/DmgText"));
+            Assert.Equal("10倍", Text("Content/Item1/DmgText"));
+            Assert.Equal("12", BatteryComponent.Instance.CurrentWeapon);
+            World.Do("click CannonMultipleButton");
+            Assert.True(World.Until(() => World.Find("Window_CannonMultiple") == null));
+        }
+
+        [Fact]
+        public void AnAttackOnABossWhoseTimeRanOutBringsAManualRefresh()
+        {
+            UserState user = Start();
+            user.AddItem(GameLogic.ItemSummonBoss, 1);
+            World.Do("click PocketButton");
+            Assert.True(World.Until(() => Text("BossButton/Num") == "1"));
+            World.Do("click MainButton");
+            World.Do("click BossButton");
+            Assert.True(World.Until(() => user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name));
+            long boss = user.Monster.MonsterId;
+            user.BossDeadline = System.DateTime.UtcNow; // the boss leaves
+            World.Do("tap body");
+            Assert.True(Tipped("怪物已离开"));
+            Assert.True(World.Until(() => user.Monster != null && !user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name
+                && DataListenerServer.GetService("ManualRefreshMonster").GetData<RepeatedField<Monster>>(Msg.ManualRefreshMonster)?.Any(m => m.MonsterId == user.Monster.MonsterId) == true));
+            Assert.NotEqual(boss, user.Monster.MonsterId);
+        }
+
+        [Fact]
+        public void ARefusedEquipShowsTheServersMessage()
+        {
+            Start();
+            World.Do("click BatteryButton");
+            Assert.True(World.Until(() => World.Find("Window_Battery") != null));
+            World.Do("click Hero1/InBattleButton"); // the only hero in battle
+            Assert.True(Tipped("至少需要一名英雄上阵"));
+            Assert.Equal("已上阵", Text("Window_Battery/List/Hero1/State"));
+            World.Do("click MainButton");
+        }
+
+        // The server's rules on their own: a logic with no crits and no drops.
+
+        private static (GameLogic, GameLogic.Client, UserState) Logic(long gold = 10000)
+        {
+            GameLogic logic = new GameLogic(new ServerSettings { CritPercent = 0, DropPercent = 0, StartGold = gold, ReliefMaxCount = 2 });
+            GameLogic.Client client = new GameLogic.Client(1);
+            logic.Handle(client, new C2G_Login { Account = "rules", Password = "pw" });
+            logic.Handle(client, new C2G_StartMatch { MapId = 1 });
+            return (logic, client, client.User);
+        }
+
+        private static T Answer<T>(List<IMessage> output) where T : class
+        {
+            return output.OfType<T>().FirstOrDefault();
+        }
+
+        [Fact]
+        public void CostDamageAndRewardGrowWithTheCannonAndTheHeroes()
+        {
+            var (logic, client, user) = Logic();
+            Assert.Equal(0, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 2, IsInBattle = true })).Error);
+            Assert.Equal(0, Answer<Actor_CannonMultipleEquip>(logic.Handle(client, new Actor_CannonMultipleEquip { CannonMultipleId = 3 })).Error);
+            user.Monster.HP = user.MonsterHpLeft = 1500;
+
+            List<IMessage> output = logic.Handle(client, new Actor_AttackMonster());
+            Actor_AttackMonster hit = Answer<Actor_AttackMonster>(output);
+            Assert.Equal(50 * 2 * GameLogic.DamagePerCost, hit.Damage);
+            Assert.Equal(500, hit.MonsterVariationHp);
+            Assert.False(hit.IsDead);
+            Assert.Equal(10000 - 100, Answer<Actor_UpdateUserGold>(output).AllGold);
+
+            long level = user.Monster.Level;
+            Actor_AttackMonster kill = Answer<Actor_AttackMonster>(logic.Handle(client, new Actor_AttackMonster()));
+            Assert.True(kill.IsDead);
+            Assert.False(kill.IsOneKill);
+            Assert.Equal(level * 50 * 2, kill.Gold);
+            Assert.Equal(10000 - 200 + kill.Gold, user.Gold);
+            Assert.Null(user.Monster);
+            Assert.Single(Answer<Actor_NewMonster>(logic.Handle(client, new Actor_NewMonster())).Monsters);
+        }
+
+        [Fact]
+        public void AttacksAreRefusedWithoutGoldOrMonsterAndReliefRunsOut()
+        {
+            var (logic, client, user) = Logic(gold: 5);
+            for (int i = 1; i <= 2; i++)
+            {
+                user.Gold = 5;
+                List<IMessage> output = logic.Handle(client, new Actor_AttackMonster());
+                Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_AttackMonster>(output).Error);
+                Actor_ReliefRewardInfo relief = Answer<Actor_ReliefRewardInfo>(output);
+                Assert.Equal(i, relief.TodayGetCount);
+                Assert.Equal(5 + relief.Gold, user.Gold);
+            }
+            user.Gold = 5;
+            List<IMessage> third = logic.Handle(client, new Actor_AttackMonster());
+            Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_AttackMonster>(third).Error);
+            Assert.Null(Answer<Actor_ReliefRewardInfo>(third));
+            Assert.Equal(5, user.Gold);
+
+            // A boss whose time ran out has left: the attack names it, costs nothing, and a manual
+            // refresh brings a monster again.
+            user.Gold = 10000;
+            user.AddItem(GameLogic.ItemSummonBoss, 1);
+            long boss = Answer<Actor_NewMonster>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 })).Monsters[0].MonsterId;
+            user.BossDeadline = System.DateTime.UtcNow.AddSeconds(-1);
+            Actor_AttackMonster none = Answer<Actor_AttackMonster>(logic.Handle(client, new Actor_AttackMonster()));
+            Assert.Equal(GameLogic.ErrNoMonster, none.Error);
+            Assert.Equal(boss, none.MonsterId);
+            Assert.Equal(10000, user.Gold);
+            Assert.Single(Answer<Actor_ManualRefreshMonster>(logic.Handle(client, new Actor_ManualRefreshMonster())).Monsters);
+        }
+
+        [Fact]
+        public void ItemsAreSpentOnlyWhenThereAreSome()
+        {
+            var (logic, client, user) = Logic();
+            Actor_UseItem refused = Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemFrenzy, Num = 1 }));
+            Assert.Equal(GameLogic.ErrItemNotEnough, refused.Error);
+
+            user.AddItem(GameLogic.ItemFrenzy, 1);
+            user.AddItem(GameLogic.ItemSummonBoss, 2);
+            Actor_UseItem frenzy = Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemFrenzy, Num = 1 }));
+            Assert.Equal(0, frenzy.Error);
+            Assert.Equal(GameLogic.FrenzySeconds, frenzy.Value);
+            Assert.Equal(0, user.ItemNum(GameLogic.ItemFrenzy));
+
+            List<IMessage> summon = logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 });
+            Monster boss = Answer<Actor_NewMonster>(summon).Monsters.Single();
+            Assert.True(boss.IsBoos);
+            Assert.Equal(GameLogic.BossLiveTime, boss.LiveTime);
+            // A second boss while one lives is refused and the item kept.
+            Assert.Equal(GameLogic.ErrBoss, Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 })).Error);
+            Assert.Equal(1, user.ItemNum(GameLogic.ItemSummonBoss));
+        }
+
+        [Fact]
+        public void EquipAndUnlockFollowTheTeamRules()
+        {
+            var (logic, client, user) = Logic();
+            Assert.Equal(GameLogic.ErrBattery, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 3, IsInBattle = true })).Error);
+            Assert.Equal(GameLogic.ErrBattery, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 1, IsInBattle = false })).Error);
+            Assert.Equal(GameLogic.ErrCannon, Answer<Actor_CannonMultipleEquip>(logic.Handle(client, new Actor_CannonMultipleEquip { CannonMultipleId = 4 })).Error);
+            Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_BatteryUnLock>(logic.Handle(client, new Actor_BatteryUnLock { BatteryId = 4, IsUnLock = true })).Error);
+
+            Actor_BatteryUnLock unlocked = Answer<Actor_BatteryUnLock>(logic.Handle(client, new Actor_BatteryUnLock { BatteryId = 3, IsUnLock = true }));
+            Assert.True(unlocked.IsUnLock);
+            Assert.Equal(10000 - 5000, user.Gold);
+            Assert.Equal(0, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 3, IsInBattle = true })).Error);
+            Actor_BatteryEquip benched = Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 1, IsInBattle = false }));
+            Assert.Equal(0, benched.Error);
+            Assert.Equal(1, GameLogic.InBattleCount(user));
+        }
+    }
+}

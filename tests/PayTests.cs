@@ -1,0 +1,364 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using ETHotfix;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hotfix.Tests
+{
+    /// <summary>
+    /// Paying as the player does it: the product list from the pay platform stand-in, the discount
+    /// store, shop, first charge and VIP windows, orders and their queries. Only these tests mark
+    /// an order paid.
+    /// </summary>
+    public class PayTests : System.IDisposable
+    {
+        private static ChargeComponent Charge => ChargeComponent.Instance;
+        private static PayPlatform Pay => World.Server.Logic.Pay;
+
+        // The requests the server stand-in gets, from the first log in of the test (not from its
+        // constructor: the program's start must run inside the test).
+        private readonly ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
+        private bool payStopped;
+
+        public void Dispose()
+        {
+            World.Server.Log = null;
+            Pay.SignKey = new ServerSettings().PaySignKey;
+            if (payStopped)
+            {
+                Pay.Start();
+            }
+        }
+
+        /// <summary>
+        /// Logs in as a new account (or again as the given one) and waits for its charge details
+        /// and, when asked, the product list it fetches (so none is still on its way after).
+        /// </summary>
+        private UserState LogIn(string account = null, bool withList = true)
+        {
+            World.Server.Log = requests.Enqueue;
+            Actor_GetUserChargeDetails before = Charge.UserChargeDetails;
+            ChargeModel list = Charge.GameChargeModel;
+            account ??= World.NewAccount();
+            World.Login(account);
+            Assert.True(World.Until(() => Charge.UserChargeDetails != before && (!withList || Charge.GameChargeModel != list && Charge.IsGetDataSuccess)));
+            return World.Server.Logic.FindUser(account);
+        }
+
+        private static string Text(string path)
+        {
+            return World.Find(path)?.GetComponent<Text>().text;
+        }
+
+        private static bool Tip(string text)
+        {
+            return World.Until(() => World.Screen().Contains(text));
+        }
+
+        private int Count(string message)
+        {
+            return requests.Count(l => l.Contains("<- " + message + " "));
+        }
+
+        private static string OrderKey => "LastChargeOrderId_" + UserComponent.Instance.User.UserId;
+
+        /// <summary>
+        /// The shop's product at index, paid with the given way (1..3), up to the kept order id.
+        /// </summary>
+        private string BuyInShop(int index, string way)
+        {
+            World.Do("click ChongZhiShangChengBtn");
+            World.Do($"click Window_Shop/ScrollView/ItemPrefab_{index}/BtnBuy");
+            World.Do("toggle Window_Pay/Body/PayList/" + way);
+            World.Do("click Window_Pay/Footer/BuyBtn");
+            Assert.True(World.Until(() => PlayerPrefs.HasKey(OrderKey)));
+            return PlayerPrefs.GetString(OrderKey);
+        }
+
+        private static void PauseAndResume()
+        {
+            World.Do("sdk EnterBackGround");
+            World.Do("sdk ExitBackGround");
+        }
+
+        private static T Ask<T>(UserState user, IMessage message)
+        {
+            return World.Server.Logic.Handle(new GameLogic.Client(0) { User = user }, message).OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// An order made and paid on the server for the user, as on another device; the gold it gave.
+        /// </summary>
+        private static long PaidOnServer(UserState user, int goodId)
+        {
+            Actor_PayNewOrder order = Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = goodId, PayType = "H5Alipay" });
+            Pay.MarkPaid(order.OrderId);
+            return Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = order.OrderId }).Gold;
+        }
+
+        [Fact]
+        public void LobbyShowsTheVipLevelAndTheDiscountStoreItsGifts()
+        {
+            UserState user = LogIn();
+            Assert.Equal("VIP 0", Text("Window_Lobby/PlayerState/Vip/VipTxt"));
+            user.TotalCharge = 31; // charged before: past the 30 of VIP 2
+
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 2"));
+            Assert.NotNull(World.Find("Window_Lobby/PlayerState/Vip/VipIcon"));
+            Assert.Equal("3元", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy/Text"));
+            Assert.Equal("5万", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/1/Image/Text"));
+            Assert.Equal("12元", Text("Window_DiscountStore/ScrollView/ItemPrefab_1/BtnBuy/Text"));
+            Assert.Null(World.Find("Window_DiscountStore/ScrollView/ItemPrefab_2"));
+            int dayHours = int.Parse(Text("Window_DiscountStore/Advertising/Timer/Text").Split('时')[0]);
+
+            World.Do("toggle WeekGift");
+            Assert.Equal("18元", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy/Text"));
+            Assert.Equal("45元", Text("Window_DiscountStore/ScrollView/ItemPrefab_1/BtnBuy/Text"));
+            Assert.True(dayHours < 24 && int.Parse(Text("Window_DiscountStore/Advertising/Timer/Text").Split('时')[0]) >= 24);
+
+            World.Do("click Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy");
+            Assert.Equal("[周礼包]每周礼包", Text("Window_Pay/Body/ProductName"));
+            Assert.Equal("18元", Text("Window_Pay/Body/RMB"));
+            Assert.Equal("商品详情：300000金币", Text("Window_Pay/Body/ProductGood"));
+        }
+
+        [Fact]
+        public void AnOrderIsQueriedFiveTimesUnpaidThenCreditedOnceWhenPaid()
+        {
+            UserState user = LogIn();
+            long gold = user.Gold;
+            string orderId = BuyInShop(1, "3");
+            Assert.Equal("H5Wechat", Pay.FindOrder(orderId).PayType);
+            Assert.Equal(Pay.PayUrl(orderId), Application.OpenedURLs.Last());
+            Assert.NotNull(World.Find("Window_Pay/PayLoad"));
+
+            PauseAndResume();
+            Assert.True(Tip("充值数据获取失败或已被取消"));
+            Assert.Equal(5, Count("Actor_QueryChargeOrder"));
+            Assert.Null(World.Find("Window_Pay/PayLoad"));
+            Assert.False(Pay.IsPaid(orderId));
+            Assert.Equal(gold, user.Gold);
+
+            Pay.MarkPaid(orderId);
+            int asked = Count("Actor_GetUserChargeDetails");
+            User shown = UserComponent.Instance.User;
+            PauseAndResume();
+            Assert.True(Tip("充值成功！获得60000金币"));
+            // Until the user info asked again has come (ReGetUserInfo) and Window_Pay has closed.
+            Assert.True(World.Until(() => UserComponent.Instance.User != shown && World.Find("Window_Pay") == null));
+            Assert.Equal((gold + 60000).ToString(), Text("TopHead/GoldCoinButton/num"));
+            Assert.Equal(6, Count("Actor_QueryChargeOrder"));
+            Assert.Equal(asked + 1, Count("Actor_GetUserChargeDetails"));
+            foreach (string again in new[] { "Actor_GetUserFirstCharge", "Actor_GetUserZhaoCaiInfo", "Actor_GetUserCunQianBoxInfo", "Actor_GetUserCardInfo" })
+            {
+                Assert.True(Count(again) > 0, again);
+            }
+            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 1"));
+            Assert.False(PlayerPrefs.HasKey(OrderKey));
+
+            // A later query of the same order credits nothing more.
+            Actor_QueryChargeOrder again2 = Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = orderId });
+            Assert.True(again2.Result);
+            Assert.Equal(0, again2.Gold);
+            Assert.Equal(gold + 60000, user.Gold);
+        }
+
+        [Fact]
+        public void ALobbyReopenQueriesAKeptOrderOnce()
+        {
+            UserState user = LogIn();
+            string orderId = BuyInShop(1, "1");
+            Assert.Equal("H5Alipay", Pay.FindOrder(orderId).PayType);
+
+            LogIn(user.Account);
+            Assert.True(World.Until(() => Count("Actor_QueryChargeOrder") == 1));
+            World.Frames(2);
+            Assert.Equal(1, Count("Actor_QueryChargeOrder"));
+            Assert.False(PlayerPrefs.HasKey(OrderKey));
+        }
+
+        [Fact]
+        public void ShopFirstChargeAndVipWindowsOpenFromTheLobby()
+        {
+            LogIn();
+            World.Do("click ChongZhiShangChengBtn");
+            Assert.Equal(new[] { "招财猫", "6万金币", "33万金币", "118万金币" },
+                Enumerable.Range(0, 4).Select(i => Text($"Window_Shop/ScrollView/ItemPrefab_{i}/Name")));
+            Assert.Null(World.Find("Window_Shop/ScrollView/ItemPrefab_4"));
+            Assert.Equal("98元", Text("Window_Shop/ScrollView/ItemPrefab_3/BtnBuy/Text"));
+            World.Do("click Window_Shop/BtnClose");
+
+            World.Do("click ChaoZhiShouChongBtn");
+            Assert.Equal("6元", Text("Window_FirstCharge/BtnBuy/Text"));
+            Assert.Null(World.Find("Window_FirstCharge/BtnGet"));
+            World.Do("click Window_FirstCharge/BtnBuy");
+            Assert.Equal("[首充]首充礼包", Text("Window_Pay/Body/ProductName"));
+            World.Do("click Window_Pay/Head/btnClose");
+            World.Do("click Window_FirstCharge/BtnClose");
+
+            World.Do("click Window_Lobby/PlayerState/Vip");
+            Assert.Equal("VIP 0", Text("Window_Vip/Level"));
+            Assert.Equal("累计充值0元", Text("Window_Vip/TotalCharge"));
+            Assert.Equal("再充值1元升级到VIP 1", Text("Window_Vip/Next"));
+            Assert.Equal("累计充值超过10000元", Text("Window_Vip/ScrollView/ItemPrefab_8/Price"));
+            Assert.Null(World.Find("Window_Vip/ScrollView/ItemPrefab_9"));
+        }
+
+        [Fact]
+        public void WelfareCardCatAndPigPurchasesOpenPay()
+        {
+            LogIn();
+            World.Do("click YueZhouKaBtn");
+            Assert.True(World.Until(() => Text("Window_FuLi/Infos/Card/Week/Buy/Text") == "现在18元"));
+            World.Do("click Window_FuLi/Infos/Card/Week/Buy");
+            Assert.Equal("[周卡]周卡", Text("Window_Pay/Body/ProductName"));
+            Assert.Equal("18元", Text("Window_Pay/Body/RMB"));
+            World.Do("click Window_Pay/Head/btnClose");
+
+            World.Do("toggle Window_FuLi/Btn/Viewport/Content/Cat");
+            Assert.True(World.Until(() => Text("Window_FuLi/Infos/Cat/Buy/Text") == "1 元激活"));
+            World.Do("click Window_FuLi/Infos/Cat/Buy");
+            Assert.Equal("[商城]招财猫", Text("Window_Pay/Body/ProductName"));
+            Assert.Equal("1元", Text("Window_Pay/Body/RMB"));
+            World.Do("click Window_Pay/Head/btnClose");
+
+            World.Do("toggle Window_FuLi/Btn/Viewport/Content/Pig");
+            Assert.True(World.Until(() => Text("Window_FuLi/Infos/Pig/Buy/Price") == "6元"));
+            World.Do("click Window_FuLi/Infos/Pig/Buy");
+            World.Do("click Window_Popout/BtnOk");
+            Assert.Equal("[存钱罐]存钱罐", Text("Window_Pay/Body/ProductName"));
+            Assert.Equal("6元", Text("Window_Pay/Body/RMB"));
+        }
+
+        [Fact]
+        public void TheFirstChargeRewardNeedsAChargeAndIsPaidOnce()
+        {
+            UserState user = LogIn();
+            long gold = user.Gold;
+            Assert.Null(Ask<Actor_GetUserFirstChargeReward>(user, new Actor_GetUserFirstChargeReward()));
+            Assert.Equal(gold, user.Gold);
+            Assert.Equal(60000, PaidOnServer(user, 2001));
+            World.Do("click ChaoZhiShouChongBtn");
+            Assert.True(World.Until(() => World.Find("Window_FirstCharge/BtnGet") != null));
+            Assert.Null(World.Find("Window_FirstCharge/BtnBuy"));
+            World.Do("click Window_FirstCharge/BtnGet");
+            Assert.True(Tip("首充奖励领取成功"));
+            Assert.Equal("首充奖励已领取", Text("Window_FirstCharge/Got"));
+            Assert.Null(World.Find("Window_FirstCharge/BtnGet"));
+            Assert.Equal(gold + 60000 + GameLogic.FirstChargeRewardGold, user.Gold);
+
+            Assert.NotNull(Ask<Actor_GetUserFirstChargeReward>(user, new Actor_GetUserFirstChargeReward()));
+            Assert.Equal(gold + 60000 + GameLogic.FirstChargeRewardGold, user.Gold);
+            World.Do("click Window_FirstCharge/BtnClose");
+            World.Do("click ChaoZhiShouChongBtn");
+            Assert.True(World.Until(() => Text("Window_FirstCharge/Got") == "首充奖励已领取"));
+        }
+
+        [Fact]
+        public void WithTheListAddressUnreachableTheDiscountStoreStaysShut()
+        {
+            LogIn(); // no list request left on its way
+            Pay.Stop();
+            payStopped = true;
+            Charge.GameChargeModel = null;
+            Charge.IsGetDataSuccess = false;
+            LogIn(withList: false);
+            World.Frames(1);
+
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(Tip("数据拉取中，请稍后重试"));
+            Assert.Null(World.Find("Window_DiscountStore"));
+            Assert.Null(Charge.GameChargeModel);
+        }
+
+        [Fact]
+        public void AListRequestIsAnsweredOnlyWhenItsSignMatches()
+        {
+            StringWriter console = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(console));
+            try
+            {
+                LogIn();
+                Pay.SignKey = "another key";
+                Charge.GameChargeModel = null;
+                Charge.IsGetDataSuccess = false;
+                LogIn(withList: false);
+                Assert.True(World.Until(() => console.ToString().Contains("403 Forbidden")));
+                Assert.False(Charge.IsGetDataSuccess);
+                Assert.Null(Charge.GameChargeModel);
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+
+            Pay.SignKey = new ServerSettings().PaySignKey;
+            LogIn();
+            Assert.Equal(1, Charge.GameChargeModel.code);
+        }
+
+        [Fact]
+        public void VipLevelsChangeOnlyPastEachTierPrice()
+        {
+            UserState user = LogIn();
+            user.TotalCharge = 29;
+            PaidOnServer(user, 1002); // the 1-yuan cat: 30, not past VIP 2's 30
+            Assert.Equal(1, user.VIP);
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 1"));
+            World.Do("click Window_DiscountStore/BtnClose");
+
+            PaidOnServer(user, 1002);
+            Assert.Equal(2, user.VIP);
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 2"));
+            World.Do("click Window_DiscountStore/BtnClose");
+            World.Do("click Window_Lobby/PlayerState/Vip");
+            Assert.Equal("累计充值31元", Text("Window_Vip/TotalCharge"));
+            Assert.Equal("再充值70元升级到VIP 3", Text("Window_Vip/Next"));
+            Assert.NotNull(World.Find("Window_Vip/ScrollView/ItemPrefab_1/Current"));
+        }
+
+        [Fact]
+        public void OrdersAreRefusedForBoughtGiftsUnknownGoodsAndOthersOrders()
+        {
+            UserState user = LogIn();
+            World.Do("click ZheKouLiBaoBtn");
+            World.Do("click Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy");
+            PaidOnServer(user, 2201); // bought meanwhile on another device
+            World.Do("click Window_Pay/Footer/BuyBtn");
+            Assert.True(Tip("该礼包已购买"));
+            Assert.Null(World.Find("Window_Pay/PayLoad"));
+            World.Do("click Window_Pay/Head/btnClose");
+            World.Do("click Window_DiscountStore/BtnClose");
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(World.Until(() => World.Find("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnGet") != null));
+            Assert.Null(World.Find("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy"));
+            Assert.Equal("0", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/Amount/Text"));
+            Assert.NotNull(World.Find("Window_DiscountStore/ScrollView/ItemPrefab_1/BtnBuy"));
+
+            Assert.Equal(GameLogic.ErrNoProduct, Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 9, PayType = "H5Alipay" }).Error);
+            Assert.Equal(GameLogic.ErrPayType, Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 2101, PayType = "Cash" }).Error);
+            Actor_PayNewOrder order = Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 2101, PayType = "H5Alipay" });
+            UserState other = LogIn();
+            Assert.Equal(GameLogic.ErrNoOrder, Ask<Actor_QueryChargeOrder>(other, new Actor_QueryChargeOrder { OrderId = order.OrderId }).Error);
+            Assert.Equal(GameLogic.ErrNoOrder, Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = "none" }).Error);
+
+            // Unpaid stays unpaid: visiting the pay page and asking again change nothing.
+            HttpResponseMessage visit = new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, order.PayUrl));
+            string page = new StreamReader(visit.Content.ReadAsStream()).ReadToEnd();
+            Assert.Contains("待支付", page);
+            Actor_QueryChargeOrder query = Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = order.OrderId });
+            Assert.False(query.Result);
+            Assert.False(Pay.IsPaid(order.OrderId));
+        }
+    }
+}
