@@ -175,19 +175,7 @@ namespace BDFramework.DataListener
         {
             Entry entry = GetEntry(key);
             object old = entry.Value;
-            bool changed;
-            if (value == null || old == null)
-            {
-                changed = !ReferenceEquals(value, old);
-            }
-            else if (value is string)
-            {
-                changed = !value.Equals(old);
-            }
-            else
-            {
-                changed = !ReferenceEquals(value, old);
-            }
+            bool changed = value is string ? !value.Equals(old) : !ReferenceEquals(value, old);
             entry.Value = value;
             if (!changed && !isTriggerCallback)
             {
