@@ -131,7 +131,16 @@ namespace Player
                     Show(target != null ? target.transform : GameObject.Find("UIRoot").transform, 0, output);
                     break;
                 case "sdk":
-                    GameObject.Find("Global").SendMessage(arg, parts.Length > 2 ? parts[2] : "");
+                    // pause and resume are the app leaving and coming back; anything else is a
+                    // message of the native side to Global.
+                    if (arg == "pause" || arg == "resume")
+                    {
+                        Engine.SendApplicationPause(arg == "pause");
+                    }
+                    else
+                    {
+                        GameObject.Find("Global").SendMessage(arg, parts.Length > 2 ? parts[2] : "");
+                    }
                     break;
                 case "network":
                     Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -42,7 +42,6 @@ namespace UnityEngine.UI
         private Material mat;
 
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
 
         // Each graphic gets its own material on first read.
         public Material material
@@ -104,7 +103,6 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable { get; set; } = true;
     }
 
     public class Button : Selectable

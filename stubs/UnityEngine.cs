@@ -248,7 +248,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex() => Math.Max(0, parentT is null ? Engine.roots.IndexOf(go) : parentT.children.IndexOf(this));
 
         private static Vector3 Mul(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
@@ -287,7 +286,6 @@ namespace UnityEngine
         internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.Run(routine, this);
-        public void StopAllCoroutines() => Engine.StopWhere(r => ReferenceEquals(r.owner, this));
 
         public void StopCoroutine(Coroutine routine)
         {
@@ -367,16 +365,6 @@ namespace UnityEngine
         public static int StartCoroutine(IEnumerator routine) => Run(routine, null).r.id;
         public static void StopCoroutine(int id) => StopWhere(r => r.id == id);
         internal static void StopWhere(Predicate<Routine> match) => routines.ForEach(r => r.done |= match(r));
-
-        public static void Reset()
-        {
-            roots.ToList().ForEach(DestroyNow);
-            roots.Clear();
-            routines.Clear();
-            pending.Clear();
-            now = frame = 0;
-            Time.time = Time.deltaTime = 0;
-        }
 
         public static void SendApplicationPause(bool paused)
         {
@@ -870,7 +858,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Change(d => d[key] = value);
         public static void SetString(string key, string value) => Change(d => d[key] = value ?? "");
         public static void DeleteKey(string key) => Change(d => d.Remove(key));
-        public static void DeleteAll() => Change(d => d.Clear());
 
         public static void Save()
         {
@@ -1040,7 +1027,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }

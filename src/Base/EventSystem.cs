@@ -137,14 +137,6 @@ namespace ETHotfix
             return list ?? new List<IEvent>();
         }
 
-        public void Run(string type)
-        {
-            foreach (IEvent e in Watchers(type))
-            {
-                Try(() => e.Handle());
-            }
-        }
-
         public void Run<A>(string type, A a)
         {
             foreach (IEvent e in Watchers(type))

@@ -23,18 +23,6 @@ namespace ETModel
             MainThreadSynchronizationContext.Instance.Update();
         }
 
-        /// <summary>
-        /// Disposes the live sessions and drops the model scene (for a fresh start in one process).
-        /// </summary>
-        public static void Close()
-        {
-            foreach (Session session in sessions.ToArray())
-            {
-                session.Dispose();
-            }
-            scene = null;
-        }
-
         internal static void AddSession(Session session)
         {
             sessions.Add(session);

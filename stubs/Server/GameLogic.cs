@@ -138,25 +138,6 @@ namespace Server
             }
         }
 
-        public UserState FindUserById(long userId)
-        {
-            lock (gate)
-            {
-                return users.FirstOrDefault(u => u.UserId == userId);
-            }
-        }
-
-        public List<UserState> Users
-        {
-            get
-            {
-                lock (gate)
-                {
-                    return users.ToList();
-                }
-            }
-        }
-
         /// <summary>
         /// Handles one message from a client and returns what to send back, in order: the answer
         /// first (with the request's RpcId), then the pushes.
