@@ -227,8 +227,7 @@ namespace ETHotfix
                 count++;
             }
 
-            // LastChargeState is only set by query replies, so five queries with no answer leave
-            // the previous value in place.
+            // A series starts as not paid, so five queries with no paid answer end as unpaid.
             if (!LastChargeState)
             {
                 FlyingComponent.Instance.ShowTips("充值数据获取失败或已被取消");

@@ -214,8 +214,4 @@ namespace UnityEngine.UI
             set => current = Mathf.Clamp(value, minValue, maxValue);
         }
     }
-
-    public class ScrollRect : MonoBehaviour
-    {
-    }
 }

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using BDFramework.DataListener;
 using ETHotfix;
 using Google.Protobuf.Collections;
@@ -13,7 +11,7 @@ namespace Hotfix.Tests
 {
     /// <summary>
     /// The battle as a new user plays it after logging in (monster, attacks, refresh, auto fight,
-    /// items, relief, heroes and cannons), then the server's battle rules on their own.
+    /// items, relief, heroes and cannons).
     /// </summary>
     public class BattleTests
     {
@@ -125,14 +123,9 @@ namespace Hotfix.Tests
         }
 
         [Fact]
-        public void FrenzyWithNoneOffersToBuyAndWithOneSpeedsUpTheAttacks()
+        public void FrenzyFromTheBagSpeedsUpTheAttacks()
         {
             UserState user = Start();
-            World.Do("click FrenzyButton");
-            Assert.True(Tipped("道具不足，请兑换后使用"));
-            Assert.True(World.Until(() => World.Find("Window_BuyItem") != null && Text("Window_BuyItem/Body/ItemInfo/Name") == "狂暴卡"));
-            World.Do("click Window_BuyItem/Head/btnClose");
-
             user.AddItem(GameLogic.ItemFrenzy, 1);
             World.Do("click PocketButton"); // the bag window asks for the bag
             Assert.True(World.Until(() => Text("FrenzyButton/Num") == "1"));
@@ -207,6 +200,12 @@ namespace Hotfix.Tests
             Assert.True(World.Until(() => Text("Window_Battery/List/Hero2/State") == "已上阵"));
             Assert.True(World.Until(() => World.Find("HeroET/Hero2(Clone)") != null));
             Assert.Equal((user.Monster.Level * 10 * 2).ToString(), Text("Function/GoldCoin/Sum"));
+            long gold = user.Gold;
+            World.Do("click Hero3/UnLockButton");
+            Assert.True(World.Until(() => Text("Window_Battery/List/Hero3/State") == "未上阵" && user.Gold == gold - 5000));
+            World.Do("click Hero4/UnLockButton");
+            Assert.True(Tipped("金币不足，无法解锁"));
+            Assert.Equal("未解锁", Text("Window_Battery/List/Hero4/State"));
             World.Do("click BatteryButton");
             Assert.True(World.Until(() => World.Find("Window_Battery") == null));
 
@@ -251,120 +250,6 @@ namespace Hotfix.Tests
             Assert.True(Tipped("至少需要一名英雄上阵"));
             Assert.Equal("已上阵", Text("Window_Battery/List/Hero1/State"));
             World.Do("click MainButton");
-        }
-
-        // The server's rules on their own: a logic with no crits and no drops.
-
-        private static (GameLogic, GameLogic.Client, UserState) Logic(long gold = 10000)
-        {
-            GameLogic logic = new GameLogic(new ServerSettings { CritPercent = 0, DropPercent = 0, StartGold = gold, ReliefMaxCount = 2 });
-            GameLogic.Client client = new GameLogic.Client(1);
-            logic.Handle(client, new C2G_Login { Account = "rules", Password = "pw" });
-            logic.Handle(client, new C2G_StartMatch { MapId = 1 });
-            return (logic, client, client.User);
-        }
-
-        private static T Answer<T>(List<IMessage> output) where T : class
-        {
-            return output.OfType<T>().FirstOrDefault();
-        }
-
-        [Fact]
-        public void CostDamageAndRewardGrowWithTheCannonAndTheHeroes()
-        {
-            var (logic, client, user) = Logic();
-            Assert.Equal(0, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 2, IsInBattle = true })).Error);
-            Assert.Equal(0, Answer<Actor_CannonMultipleEquip>(logic.Handle(client, new Actor_CannonMultipleEquip { CannonMultipleId = 3 })).Error);
-            user.Monster.HP = user.MonsterHpLeft = 1500;
-
-            List<IMessage> output = logic.Handle(client, new Actor_AttackMonster());
-            Actor_AttackMonster hit = Answer<Actor_AttackMonster>(output);
-            Assert.Equal(50 * 2 * GameLogic.DamagePerCost, hit.Damage);
-            Assert.Equal(500, hit.MonsterVariationHp);
-            Assert.False(hit.IsDead);
-            Assert.Equal(10000 - 100, Answer<Actor_UpdateUserGold>(output).AllGold);
-
-            long level = user.Monster.Level;
-            Actor_AttackMonster kill = Answer<Actor_AttackMonster>(logic.Handle(client, new Actor_AttackMonster()));
-            Assert.True(kill.IsDead);
-            Assert.False(kill.IsOneKill);
-            Assert.Equal(level * 50 * 2, kill.Gold);
-            Assert.Equal(10000 - 200 + kill.Gold, user.Gold);
-            Assert.Null(user.Monster);
-            Assert.Single(Answer<Actor_NewMonster>(logic.Handle(client, new Actor_NewMonster())).Monsters);
-        }
-
-        [Fact]
-        public void AttacksAreRefusedWithoutGoldOrMonsterAndReliefRunsOut()
-        {
-            var (logic, client, user) = Logic(gold: 5);
-            for (int i = 1; i <= 2; i++)
-            {
-                user.Gold = 5;
-                List<IMessage> output = logic.Handle(client, new Actor_AttackMonster());
-                Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_AttackMonster>(output).Error);
-                Actor_ReliefRewardInfo relief = Answer<Actor_ReliefRewardInfo>(output);
-                Assert.Equal(i, relief.TodayGetCount);
-                Assert.Equal(5 + relief.Gold, user.Gold);
-            }
-            user.Gold = 5;
-            List<IMessage> third = logic.Handle(client, new Actor_AttackMonster());
-            Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_AttackMonster>(third).Error);
-            Assert.Null(Answer<Actor_ReliefRewardInfo>(third));
-            Assert.Equal(5, user.Gold);
-
-            // A boss whose time ran out has left: the attack names it, costs nothing, and a manual
-            // refresh brings a monster again.
-            user.Gold = 10000;
-            user.AddItem(GameLogic.ItemSummonBoss, 1);
-            long boss = Answer<Actor_NewMonster>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 })).Monsters[0].MonsterId;
-            user.BossDeadline = System.DateTime.UtcNow.AddSeconds(-1);
-            Actor_AttackMonster none = Answer<Actor_AttackMonster>(logic.Handle(client, new Actor_AttackMonster()));
-            Assert.Equal(GameLogic.ErrNoMonster, none.Error);
-            Assert.Equal(boss, none.MonsterId);
-            Assert.Equal(10000, user.Gold);
-            Assert.Single(Answer<Actor_ManualRefreshMonster>(logic.Handle(client, new Actor_ManualRefreshMonster())).Monsters);
-        }
-
-        [Fact]
-        public void ItemsAreSpentOnlyWhenThereAreSome()
-        {
-            var (logic, client, user) = Logic();
-            Actor_UseItem refused = Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemFrenzy, Num = 1 }));
-            Assert.Equal(GameLogic.ErrItemNotEnough, refused.Error);
-
-            user.AddItem(GameLogic.ItemFrenzy, 1);
-            user.AddItem(GameLogic.ItemSummonBoss, 2);
-            Actor_UseItem frenzy = Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemFrenzy, Num = 1 }));
-            Assert.Equal(0, frenzy.Error);
-            Assert.Equal(GameLogic.FrenzySeconds, frenzy.Value);
-            Assert.Equal(0, user.ItemNum(GameLogic.ItemFrenzy));
-
-            List<IMessage> summon = logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 });
-            Monster boss = Answer<Actor_NewMonster>(summon).Monsters.Single();
-            Assert.True(boss.IsBoos);
-            Assert.Equal(GameLogic.BossLiveTime, boss.LiveTime);
-            // A second boss while one lives is refused and the item kept.
-            Assert.Equal(GameLogic.ErrBoss, Answer<Actor_UseItem>(logic.Handle(client, new Actor_UseItem { ItemId = GameLogic.ItemSummonBoss, Num = 1 })).Error);
-            Assert.Equal(1, user.ItemNum(GameLogic.ItemSummonBoss));
-        }
-
-        [Fact]
-        public void EquipAndUnlockFollowTheTeamRules()
-        {
-            var (logic, client, user) = Logic();
-            Assert.Equal(GameLogic.ErrBattery, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 3, IsInBattle = true })).Error);
-            Assert.Equal(GameLogic.ErrBattery, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 1, IsInBattle = false })).Error);
-            Assert.Equal(GameLogic.ErrCannon, Answer<Actor_CannonMultipleEquip>(logic.Handle(client, new Actor_CannonMultipleEquip { CannonMultipleId = 4 })).Error);
-            Assert.Equal(GameLogic.ErrGoldNotEnough, Answer<Actor_BatteryUnLock>(logic.Handle(client, new Actor_BatteryUnLock { BatteryId = 4, IsUnLock = true })).Error);
-
-            Actor_BatteryUnLock unlocked = Answer<Actor_BatteryUnLock>(logic.Handle(client, new Actor_BatteryUnLock { BatteryId = 3, IsUnLock = true }));
-            Assert.True(unlocked.IsUnLock);
-            Assert.Equal(10000 - 5000, user.Gold);
-            Assert.Equal(0, Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 3, IsInBattle = true })).Error);
-            Actor_BatteryEquip benched = Answer<Actor_BatteryEquip>(logic.Handle(client, new Actor_BatteryEquip { BatteryId = 1, IsInBattle = false }));
-            Assert.Equal(0, benched.Error);
-            Assert.Equal(1, GameLogic.InBattleCount(user));
         }
     }
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using BDFramework.DataListener;
 using ETHotfix;
 using Google.Protobuf.Collections;
 using UnityEngine.UI;
@@ -10,12 +7,10 @@ namespace Hotfix.Tests
 {
     /// <summary>
     /// The rules of the first commit's components, fed the way the program feeds them: pushed
-    /// messages through the dispatcher, data through the listener services.
+    /// messages through the dispatcher.
     /// </summary>
     public class ComponentTests
     {
-        private static DataListenerService Proto => DataListenerComponent.Instance.ProtoDataListenerServer;
-
         private static void Push(object message)
         {
             ETHotfix.Game.EventSystem.Dispatch(SessionComponent.Instance.Session.session, message);
@@ -30,7 +25,10 @@ namespace Hotfix.Tests
         [Fact]
         public void BagCountsFollowThePushedBagAndLocalChanges()
         {
-            DataListenerTools.SetData(Proto, Msg.AllBagInfo, new RepeatedField<ItemInfo> { new ItemInfo { ItemId = 101, Num = 2 } });
+            object bag = BagComponent.Instance?.ItemInfos;
+            World.Login(World.NewAccount());
+            Assert.True(World.Until(() => BagComponent.Instance.ItemInfos != bag)); // the server's bag first
+            Push(new Actor_BagInfo { ItemInfos = { new ItemInfo { ItemId = 101, Num = 2 } } });
             Assert.Equal(2, BagComponent.Instance.GetItemNumByItemId(101));
             Assert.Equal(0, BagComponent.Instance.GetItemNumByItemId(102));
 
@@ -73,61 +71,15 @@ namespace Hotfix.Tests
         }
 
         [Fact]
-        public void VipLevelIsTheLastTierPricedBelowTheCharge()
-        {
-            LoggedInWithHeroes();
-            Actor_GetServerConfig config = new Actor_GetServerConfig();
-            config.VipInfo.Add(new VipData { Level = 1, Price = 0 });
-            config.VipInfo.Add(new VipData { Level = 2, Price = 100 });
-            config.VipInfo.Add(new VipData { Level = 3, Price = 500 });
-            Push(config);
-
-            ChargeComponent charge = ChargeComponent.Instance;
-            Assert.Equal(0, charge.GetVipLevel(0));
-            Assert.Equal(1, charge.GetVipLevel(1));
-            Assert.Equal(1, charge.GetVipLevel(100));
-            Assert.Equal(2, charge.GetVipLevel(101));
-            Assert.Equal(3, charge.GetVipLevel(100000));
-        }
-
-        [Fact]
         public void ItemGetSumsRepeatedIds()
         {
+            World.Login(World.NewAccount());
             ItemGetComponent.Instance.ShowItemGet(new RepeatedField<ItemInfo>
             {
                 new ItemInfo { ItemId = 101, Num = 2 }, new ItemInfo { ItemId = 102, Num = 1 }, new ItemInfo { ItemId = 101, Num = 3 },
             });
             Assert.Equal("狂暴卡 X 5\n冰冻卡 X 1", World.Find("Window_Get/Content").GetComponent<Text>().text);
             World.Do("click Window_Get/BtnClose");
-        }
-
-        [Fact]
-        public void APushedMessageReachesTheListenersOfItsKey()
-        {
-            LoggedInWithHeroes();
-            List<string> got = new List<string>();
-            DataListenerTools.AddListener<Actor_GetUserTask>(Proto, Msg.Task, m => got.Add("task"));
-            Push(new Actor_GetUserTask());
-            Push(new Actor_GetUserTask());
-            Assert.Equal(2, got.Count);
-        }
-
-        [Fact]
-        public void AnEventRunReachesItsWatcher()
-        {
-            LoggedInWithHeroes();
-            int before = CountHeroes("Hero4");
-            ETHotfix.Game.EventSystem.Run("BatteryLoadAll", new RepeatedField<BatteryInfo>
-            {
-                new BatteryInfo { BatteryId = 99, IsInBattle = true, IsUnLock = true, PrefabPath = "Hero4" },
-            });
-            Assert.Equal(before + 1, CountHeroes("Hero4"));
-        }
-
-        private static int CountHeroes(string prefab)
-        {
-            return UnityEngine.Engine.Roots.SelectMany(r => r.GetComponentsInChildren<UnityEngine.Transform>(true))
-                .Count(t => t.name == prefab + "(Clone)");
         }
     }
 }

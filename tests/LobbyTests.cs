@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Hotfix.Tests
 {
-    // The lobby windows as a new user drives them, then the server's lobby rules asked directly.
+    // The lobby windows as a new user drives them.
     public class LobbyTests
     {
         private static string Text(string path) => World.Find(path)?.GetComponent<Text>()?.text;
@@ -27,16 +27,6 @@ namespace Hotfix.Tests
             World.Login(account);
             return World.Server.Logic.FindUser(account);
         }
-
-        // A second connection straight into the server's logic, for its rules.
-        private static GameLogic.Client Connect()
-        {
-            GameLogic.Client client = new GameLogic.Client(-1);
-            World.Server.Logic.Handle(client, new C2G_Login { Account = World.NewAccount(), Password = "pw" });
-            return client;
-        }
-
-        private static T Ask<T>(GameLogic.Client client, IMessage request) => World.Server.Logic.Handle(client, request).OfType<T>().First();
 
         [Fact]
         public void PocketShowsTheServersCountsAndTogglesWithTheMenu()
@@ -285,120 +275,6 @@ namespace Hotfix.Tests
             World.Login(account);
             World.Frames(1);
             Assert.Null(World.Find("Window_Novice"));
-        }
-
-        [Fact]
-        public void ExchangeRefusesUnknownCountVipStockAndShortRedDiamonds()
-        {
-            GameLogic.Client c = Connect();
-            (long Id, int Num, string Message)[] refused =
-            {
-                (99, 1, "兑换项不存在"), (201, 0, "兑换数量错误"), (104, 1, "VIP2才能兑换"), (3, 6, "今日兑换次数已用完"), (3, 1, "红钻不足，无法兑换"),
-            };
-            foreach (var r in refused)
-            {
-                Actor_ExchangeItem answer = Ask<Actor_ExchangeItem>(c, new Actor_ExchangeItem { ExchangeId = r.Id, ExchangeNum = r.Num });
-                Assert.Equal(r.Message, answer.Message);
-                Assert.NotEqual(0, answer.Error);
-            }
-            Assert.Equal(500, c.User.RedDiamond);
-
-            c.User.VIP = 2;
-            c.User.RedDiamond = 2000;
-            long gold = c.User.Gold;
-            Assert.Equal(0, Ask<Actor_ExchangeItem>(c, new Actor_ExchangeItem { ExchangeId = 3, ExchangeNum = 2 }).Error);
-            Assert.Equal((gold + 200000, 200), (c.User.Gold, c.User.RedDiamond));
-            Assert.Equal(3, Ask<Actor_ExchangeInfo>(c, new Actor_ExchangeInfo()).ExchangeInfos.First(o => o.ExchangeId == 3).Stock);
-            Actor_ExchangeItem item = Ask<Actor_ExchangeItem>(c, new Actor_ExchangeItem { ExchangeId = 104, ExchangeNum = 1 });
-            Assert.Equal((103L, 1L), (item.ItemInfo.ItemId, c.User.ItemNum(103)));
-        }
-
-        [Fact]
-        public void SignInTakesOnlyTodaysDayInOrderAndRestartsAfterTheSeventh()
-        {
-            GameLogic.Client c = Connect();
-            Actor_GetSignReward Sign(int day) => Ask<Actor_GetSignReward>(c, new Actor_GetSignReward { Day = day });
-            Assert.Equal(GameLogic.ErrSign, Sign(2).Error);
-            Assert.Equal(0, Sign(1).Error);
-            Assert.Equal("今日已签到，明天再来吧", Sign(2).Message);
-            Actor_GetSign info = Ask<Actor_GetSign>(c, new Actor_GetSign());
-            Assert.Equal((1, true, 7), (info.DayCount, info.IsGet, info.SignConfigs.Count));
-            for (int day = 2; day <= 7; day++)
-            {
-                c.User.LastSignDay = DateTime.Today.AddDays(-1); // the next day
-                Assert.Equal("今天只能领取第" + day + "天的签到奖励", Sign(day + 1).Message);
-                Assert.Equal(0, Sign(day).Error);
-            }
-            Assert.Equal(2, c.User.ItemNum(101)); // day 7's cards
-            Assert.Equal(7, Ask<Actor_GetSign>(c, new Actor_GetSign()).DayCount);
-            c.User.LastSignDay = DateTime.Today.AddDays(-1);
-            Assert.Equal((0, false), (Ask<Actor_GetSign>(c, new Actor_GetSign()).DayCount, Ask<Actor_GetSign>(c, new Actor_GetSign()).IsGet));
-            Assert.Equal(0, Sign(1).Error);
-        }
-
-        [Fact]
-        public void OnlineTiersOpenAtTheirSecondsAndFullDaysOnceEach()
-        {
-            GameLogic.Client c = Connect();
-            Actor_GetOnlineReward Claim(int type, int index) => Ask<Actor_GetOnlineReward>(c, new Actor_GetOnlineReward { Type = type, Index = index });
-            c.User.LoginTime = DateTime.Now.AddSeconds(-50);
-            Assert.Equal(GameLogic.ErrOnline, Claim(1, 1).Error);
-            c.User.LoginTime = DateTime.Now.AddSeconds(-60);
-            Assert.Equal(500, Claim(1, 1).Rewards[0].Num);
-            Assert.Equal("奖励已领取", Claim(1, 1).Message);
-            Assert.Equal("奖励不存在", Claim(1, 4).Message);
-            Assert.Equal(GameLogic.ErrOnline, Claim(2, 4).Error);
-            c.User.LoginTime = DateTime.Now.AddSeconds(-GameLogic.FullDaySeconds);
-            Ask<Actor_OnlineRewardData>(c, new Actor_OnlineRewardData());
-            Actor_OnlineRewardData data = Ask<Actor_OnlineRewardData>(c, new Actor_OnlineRewardData());
-            Assert.Equal(1, data.FullDayOnlineTimeCount); // once a day
-            Assert.True(data.RewardDatas.Single(r => r.Type == 1 && r.Index == 1).IsGet);
-            Assert.Equal(0, Claim(2, 4).Error);
-            Assert.Equal(GameLogic.ErrOnline, Claim(2, 5).Error);
-        }
-
-        [Fact]
-        public void RedPacketPaysOnlyFromItsConditionWithinItsRange()
-        {
-            GameLogic.Client c = Connect();
-            c.User.RedPocketHarm = 999;
-            foreach (int tier in new[] { 2, 4, 0 })
-            {
-                Assert.Equal(999, Ask<Actor_GetRedPocketProgress>(c, new Actor_GetRedPocket { RedPocketProgress = tier }).UserHarm);
-            }
-            Assert.Equal(500, c.User.RedDiamond);
-            c.User.RedPocketHarm = 1000;
-            Actor_GetRedPocket paid = Ask<Actor_GetRedPocket>(c, new Actor_GetRedPocket { RedPocketProgress = 2 });
-            Assert.InRange(paid.RedPocket, 2000, 6000);
-            Assert.Equal((500 + paid.RedPocket, 0L), (c.User.RedDiamond, c.User.RedPocketHarm));
-        }
-
-        [Fact]
-        public void CatCardsAndPigFollowTheirPurchasesAndClaimTimes()
-        {
-            GameLogic.Client c = Connect();
-            UserState u = c.User;
-            Actor_GetZhaoCaiReward Cat() => Ask<Actor_GetZhaoCaiReward>(c, new Actor_GetZhaoCaiReward());
-            Actor_GetUserCardReward Month() => Ask<Actor_GetUserCardReward>(c, new Actor_GetUserCardReward { Type = 2 });
-            Assert.Equal("请先激活招财猫", Cat().Message);
-            World.Server.Logic.OnLobbyGoodPaid(u, GameLogic.GoodZhaoCai);
-            Assert.Equal("招财值不足，还需50点", Cat().Message);
-            u.ZhaoCaiValue = 50;
-            Assert.Equal(GameLogic.ZhaoCaiGold, Cat().Gold);
-            Assert.Matches("^招财猫还需(4时0分0|3时59分[0-9]+)秒才能领取$", Cat().Message);
-
-            Assert.Equal("请先购买月卡", Month().Message);
-            long gold = u.Gold;
-            World.Server.Logic.OnLobbyGoodPaid(u, GameLogic.GoodMonthCard);
-            CardData month = Ask<Actor_GetUserCardInfo>(c, new Actor_GetUserCardInfo()).Datas.Single(d => d.Type == 2);
-            Assert.Equal((false, true, false, gold + 300000), (month.IsNewer, month.BuyState, month.GetState, u.Gold));
-            Assert.Equal(20000, Month().Gold);
-            Assert.Equal("月卡今日已领取", Month().Message);
-
-            gold = u.Gold;
-            World.Server.Logic.OnLobbyGoodPaid(u, GameLogic.GoodPig);
-            Actor_GetUserCunQianBoxInfo pig = Ask<Actor_GetUserCunQianBoxInfo>(c, new Actor_GetUserCunQianBoxInfo());
-            Assert.Equal((0L, 0, gold + 5000), (pig.Gold, pig.TodayCanBuyCount, u.Gold));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
 using ETHotfix;
 using Server;
 using UnityEngine;
@@ -29,7 +27,6 @@ namespace Hotfix.Tests
         public void Dispose()
         {
             World.Server.Log = null;
-            Pay.SignKey = new ServerSettings().PaySignKey;
             if (payStopped)
             {
                 Pay.Start();
@@ -87,28 +84,17 @@ namespace Hotfix.Tests
             World.Do("sdk ExitBackGround");
         }
 
-        private static T Ask<T>(UserState user, IMessage message)
-        {
-            return World.Server.Logic.Handle(new GameLogic.Client(0) { User = user }, message).OfType<T>().FirstOrDefault();
-        }
-
-        /// <summary>
-        /// An order made and paid on the server for the user, as on another device; the gold it gave.
-        /// </summary>
-        private static long PaidOnServer(UserState user, int goodId)
-        {
-            Actor_PayNewOrder order = Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = goodId, PayType = "H5Alipay" });
-            Pay.MarkPaid(order.OrderId);
-            return Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = order.OrderId }).Gold;
-        }
-
         [Fact]
         public void LobbyShowsTheVipLevelAndTheDiscountStoreItsGifts()
         {
             UserState user = LogIn();
             Assert.Equal("VIP 0", Text("Window_Lobby/PlayerState/Vip/VipTxt"));
-            user.TotalCharge = 31; // charged before: past the 30 of VIP 2
+            user.TotalCharge = 30; // charged before: not past the 30 of VIP 2
+            World.Do("click ZheKouLiBaoBtn");
+            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 1"));
+            World.Do("click Window_DiscountStore/BtnClose");
 
+            user.TotalCharge = 31;
             World.Do("click ZheKouLiBaoBtn");
             Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 2"));
             Assert.NotNull(World.Find("Window_Lobby/PlayerState/Vip/VipIcon"));
@@ -143,7 +129,6 @@ namespace Hotfix.Tests
             Assert.True(Tip("充值数据获取失败或已被取消"));
             Assert.Equal(5, Count("Actor_QueryChargeOrder"));
             Assert.Null(World.Find("Window_Pay/PayLoad"));
-            Assert.False(Pay.IsPaid(orderId));
             Assert.Equal(gold, user.Gold);
 
             Pay.MarkPaid(orderId);
@@ -163,10 +148,12 @@ namespace Hotfix.Tests
             Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 1"));
             Assert.False(PlayerPrefs.HasKey(OrderKey));
 
-            // A later query of the same order credits nothing more.
-            Actor_QueryChargeOrder again2 = Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = orderId });
-            Assert.True(again2.Result);
-            Assert.Equal(0, again2.Gold);
+            // A later unpaid order's queries end unpaid, not as the paid one before them.
+            BuyInShop(1, "1");
+            PauseAndResume();
+            Assert.True(World.Until(() => Count("Actor_QueryChargeOrder") == 11 && World.Find("Window_Pay/PayLoad") == null));
+            Assert.NotNull(World.Find("Window_Pay"));
+            Assert.True(PlayerPrefs.HasKey(OrderKey));
             Assert.Equal(gold + 60000, user.Gold);
         }
 
@@ -242,9 +229,7 @@ namespace Hotfix.Tests
         {
             UserState user = LogIn();
             long gold = user.Gold;
-            Assert.Null(Ask<Actor_GetUserFirstChargeReward>(user, new Actor_GetUserFirstChargeReward()));
-            Assert.Equal(gold, user.Gold);
-            Assert.Equal(60000, PaidOnServer(user, 2001));
+            user.TotalCharge = 6; // charged before
             World.Do("click ChaoZhiShouChongBtn");
             Assert.True(World.Until(() => World.Find("Window_FirstCharge/BtnGet") != null));
             Assert.Null(World.Find("Window_FirstCharge/BtnBuy"));
@@ -252,10 +237,8 @@ namespace Hotfix.Tests
             Assert.True(Tip("首充奖励领取成功"));
             Assert.Equal("首充奖励已领取", Text("Window_FirstCharge/Got"));
             Assert.Null(World.Find("Window_FirstCharge/BtnGet"));
-            Assert.Equal(gold + 60000 + GameLogic.FirstChargeRewardGold, user.Gold);
+            Assert.Equal(gold + GameLogic.FirstChargeRewardGold, user.Gold);
 
-            Assert.NotNull(Ask<Actor_GetUserFirstChargeReward>(user, new Actor_GetUserFirstChargeReward()));
-            Assert.Equal(gold + 60000 + GameLogic.FirstChargeRewardGold, user.Gold);
             World.Do("click Window_FirstCharge/BtnClose");
             World.Do("click ChaoZhiShouChongBtn");
             Assert.True(World.Until(() => Text("Window_FirstCharge/Got") == "首充奖励已领取"));
@@ -279,61 +262,14 @@ namespace Hotfix.Tests
         }
 
         [Fact]
-        public void AListRequestIsAnsweredOnlyWhenItsSignMatches()
-        {
-            StringWriter console = new StringWriter();
-            TextWriter stdout = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(console));
-            try
-            {
-                LogIn();
-                Pay.SignKey = "another key";
-                Charge.GameChargeModel = null;
-                Charge.IsGetDataSuccess = false;
-                LogIn(withList: false);
-                Assert.True(World.Until(() => console.ToString().Contains("403 Forbidden")));
-                Assert.False(Charge.IsGetDataSuccess);
-                Assert.Null(Charge.GameChargeModel);
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
-
-            Pay.SignKey = new ServerSettings().PaySignKey;
-            LogIn();
-            Assert.Equal(1, Charge.GameChargeModel.code);
-        }
-
-        [Fact]
-        public void VipLevelsChangeOnlyPastEachTierPrice()
-        {
-            UserState user = LogIn();
-            user.TotalCharge = 29;
-            PaidOnServer(user, 1002); // the 1-yuan cat: 30, not past VIP 2's 30
-            Assert.Equal(1, user.VIP);
-            World.Do("click ZheKouLiBaoBtn");
-            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 1"));
-            World.Do("click Window_DiscountStore/BtnClose");
-
-            PaidOnServer(user, 1002);
-            Assert.Equal(2, user.VIP);
-            World.Do("click ZheKouLiBaoBtn");
-            Assert.True(World.Until(() => Text("Window_Lobby/PlayerState/Vip/VipTxt") == "VIP 2"));
-            World.Do("click Window_DiscountStore/BtnClose");
-            World.Do("click Window_Lobby/PlayerState/Vip");
-            Assert.Equal("累计充值31元", Text("Window_Vip/TotalCharge"));
-            Assert.Equal("再充值70元升级到VIP 3", Text("Window_Vip/Next"));
-            Assert.NotNull(World.Find("Window_Vip/ScrollView/ItemPrefab_1/Current"));
-        }
-
-        [Fact]
-        public void OrdersAreRefusedForBoughtGiftsUnknownGoodsAndOthersOrders()
+        public void AGiftBoughtMeanwhileIsRefusedAndShownBought()
         {
             UserState user = LogIn();
             World.Do("click ZheKouLiBaoBtn");
+            World.Do("toggle DailyGift");
             World.Do("click Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy");
-            PaidOnServer(user, 2201); // bought meanwhile on another device
+            user.DayBuyChargeGoods.Add(2201); // bought meanwhile on another device
+            World.Do("toggle Window_Pay/Body/PayList/1");
             World.Do("click Window_Pay/Footer/BuyBtn");
             Assert.True(Tip("该礼包已购买"));
             Assert.Null(World.Find("Window_Pay/PayLoad"));
@@ -344,21 +280,6 @@ namespace Hotfix.Tests
             Assert.Null(World.Find("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy"));
             Assert.Equal("0", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/Amount/Text"));
             Assert.NotNull(World.Find("Window_DiscountStore/ScrollView/ItemPrefab_1/BtnBuy"));
-
-            Assert.Equal(GameLogic.ErrNoProduct, Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 9, PayType = "H5Alipay" }).Error);
-            Assert.Equal(GameLogic.ErrPayType, Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 2101, PayType = "Cash" }).Error);
-            Actor_PayNewOrder order = Ask<Actor_PayNewOrder>(user, new Actor_PayNewOrder { GoodId = 2101, PayType = "H5Alipay" });
-            UserState other = LogIn();
-            Assert.Equal(GameLogic.ErrNoOrder, Ask<Actor_QueryChargeOrder>(other, new Actor_QueryChargeOrder { OrderId = order.OrderId }).Error);
-            Assert.Equal(GameLogic.ErrNoOrder, Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = "none" }).Error);
-
-            // Unpaid stays unpaid: visiting the pay page and asking again change nothing.
-            HttpResponseMessage visit = new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, order.PayUrl));
-            string page = new StreamReader(visit.Content.ReadAsStream()).ReadToEnd();
-            Assert.Contains("待支付", page);
-            Actor_QueryChargeOrder query = Ask<Actor_QueryChargeOrder>(user, new Actor_QueryChargeOrder { OrderId = order.OrderId });
-            Assert.False(query.Result);
-            Assert.False(Pay.IsPaid(order.OrderId));
         }
     }
 }

@@ -38,11 +38,6 @@ namespace ETHotfix
             return (K)component;
         }
 
-        public void RemoveComponent<K>() where K : Component
-        {
-            GetComponent<K>()?.Dispose();
-        }
-
         internal void Remove(Component component)
         {
             Type type = component.GetType();
