@@ -30,6 +30,8 @@ namespace ETHotfix
         {
             base.Init();
             itemTemplate.gameObject.SetActive(false);
+            // 新手引导第6步：NoviceGo 代表英雄2的上阵按钮（行在刷新时会被销毁）
+            NoviceComponent.Instance.SetStepGameObjectAndAction(6, Transform.Find("NoviceGo").gameObject, null);
             //添加切换面板监听
             DataListenerTools.AddListener(DataListenerServer.GetService("ChangeWindow"), Msg.ChangeWindow, OnChangeWindowListener);
             // 上阵、下阵或解锁后刷新列表
@@ -46,6 +48,7 @@ namespace ETHotfix
         {
             base.Open();
             Refresh();
+            NoviceComponent.Instance.ShowNoviceStep(6);
         }
 
         private void Refresh()
