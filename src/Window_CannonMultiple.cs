@@ -29,6 +29,8 @@ namespace ETHotfix
         public override void Init()
         {
             base.Init();
+            // 新手引导第8步：NoviceGo 代表炮倍2的一行
+            NoviceComponent.Instance.SetStepGameObjectAndAction(8, Transform.Find("NoviceGo").gameObject, null);
             DataListenerTools.AddListener(DataListenerServer.GetService("ChangeWindow"), Msg.ChangeWindow, OnChangeWindowListener);
             // 装备后重画列表
             DataListenerTools.AddListener(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange, o =>
@@ -74,6 +76,7 @@ namespace ETHotfix
                     SessionComponent.Instance.Session.Send(new Actor_CannonMultipleEquip { CannonMultipleId = id });
                 });
             }
+            NoviceComponent.Instance.ShowNoviceStep(8);
         }
 
         /// <summary>
