@@ -279,6 +279,32 @@ namespace Hotfix.Tests
             Click("Step4/BackGround");
             Assert.True(World.Until(() => World.Find("Window_Novice/Step5") != null));
             Assert.NotNull(World.Find("AutoFightButton/btn"));
+            UserState user = World.Server.Logic.FindUser(account);
+            Click("Step5/BackGround");
+            Assert.NotNull(World.Find("Window_Battery/NoviceGo"));
+            Click("Step6/BackGround");
+            Assert.True(World.Until(() => user.Batteries[1].IsInBattle));
+            Click("Step7/BackGround");
+            Click("Step8/BackGround");
+            Assert.True(World.Until(() => user.Cannons[1].IsEquip));
+            Click("Step9/BackGround");
+            Click("Step10/BackGround");
+            user.RedPocketHarm = 200; // the first tier, which the auto fight of step 4 reaches in time
+            Assert.True(World.Until(() => World.Find("Window_Novice/Step11") != null));
+            Click("Step11/BackGround");
+            Click("Step12/BackGround");
+            Assert.True(World.Until(() => World.Find("OpenRedPocket/Button") != null));
+            Click("Window_RedPocket/BtnClose");
+            Click("Step13/BackGround");
+            Click("Step14/BackGround");
+            Click("Step15/BackGround");
+            Click("Step16/BackGround");
+            Assert.True(Tip("兑换成功！")); // exchange 101
+            Click("Window_Exchange/Head/btnClose");
+            Click("Step17/BackGround");
+            Assert.NotNull(World.Find("Window_Help"));
+            Assert.Equal(17, PlayerPrefs.GetInt(user.UserId + "_Novice"));
+            Click("Window_Help/BtnClose");
 
             World.Login(World.NewAccount());
             Assert.True(World.Until(() => World.Find("Window_Novice/Step1") != null));
