@@ -292,8 +292,9 @@ namespace Hotfix.Tests
             user.RedPocketHarm = 200; // the first tier, which the auto fight of step 4 reaches in time
             Assert.True(World.Until(() => World.Find("Window_Novice/Step11") != null));
             Click("Step11/BackGround");
+            long diamonds = user.RedDiamond;
             Click("Step12/BackGround");
-            Assert.True(World.Until(() => World.Find("OpenRedPocket/Button") != null));
+            Assert.True(World.Until(() => user.RedDiamond > diamonds)); // the first tier's red packet
             Click("Window_RedPocket/BtnClose");
             Click("Step13/BackGround");
             Click("Step14/BackGround");
