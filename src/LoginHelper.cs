@@ -1,4 +1,6 @@
 using BDFramework.ScreenView;
+using BDFramework.UFlux;
+using BDFramework.UI;
 using ETModel;
 using Game;
 using UnityEngine;
@@ -8,6 +10,8 @@ namespace ETHotfix
     /// <summary>
     /// Log in by account, or by a LoginType and its token. Each attempt opens its own connection to
     /// the address of the client's settings; a refused one is closed and the server's message shown.
+    /// An attempt that does not reach the lobby shows the login window again (its Open hides the
+    /// Load cover); a refused WeChat token is forgotten, so the next WeChat click asks for a code.
     /// </summary>
     public static class LoginHelper
     {
@@ -37,6 +41,7 @@ namespace ETHotfix
             if (session.IsDisposed)
             {
                 FlyingComponent.Instance.ShowTips("连接服务器失败");
+                UIManager.Inst.ShowWindow(WinEnum.Win_Login, true, UILayer.Bottom);
                 return;
             }
 
@@ -44,7 +49,12 @@ namespace ETHotfix
             if (response.Error != ErrorCode.ERR_Success)
             {
                 session.Dispose();
+                if (request.LoginType == LoginType.WeChat)
+                {
+                    PlayerPrefs.DeleteKey("WechatLoginToken");
+                }
                 FlyingComponent.Instance.ShowTips(response.Message);
+                UIManager.Inst.ShowWindow(WinEnum.Win_Login, true, UILayer.Bottom);
                 return;
             }
             if (request.LoginType == LoginType.Tourist)

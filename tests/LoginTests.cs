@@ -115,6 +115,10 @@ namespace Hotfix.Tests
             PlayerPrefs.SetString("WechatLoginToken", "stale");
             World.Do("click btnWechatLogin");
             SeesTip("登录已失效，请重新微信授权");
+            Assert.Null(World.Find("Window_Login/Load"));
+            Assert.Equal("", PlayerPrefs.GetString("WechatLoginToken"));
+            World.Do("click btnWechatLogin");
+            Assert.Equal("wxLogin()", AndroidJavaObject.Calls.Last());
 
             string address = LoginHelper.Address;
             GameServer gone = new GameServer(new ServerSettings { Port = 0 }) { Log = null };
