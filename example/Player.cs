@@ -162,7 +162,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The active tree with what a person reads on it: texts, toggles, fills, slider values.
+        /// The active tree with what a person reads on it: texts, toggles, sprites, fills, slider values.
         /// </summary>
         public static void Show(Transform node, int depth, StringBuilder output)
         {
@@ -182,6 +182,10 @@ namespace Player
                 line.Append(toggle.isOn ? " [x]" : " [ ]");
             }
             Image image = node.GetComponent<Image>();
+            if (image != null && image.sprite != null)
+            {
+                line.Append(" sprite=").Append(image.sprite.name);
+            }
             if (image != null && image.fillAmount < 1)
             {
                 line.Append(" fill=").Append(image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));

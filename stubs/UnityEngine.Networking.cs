@@ -22,7 +22,7 @@ namespace UnityEngine.Networking
         }
 
         private static readonly HttpClient client = new HttpClient();
-        private readonly string url, method;
+        internal readonly string url, method;
         private readonly HttpContent content;
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private Outcome outcome;
@@ -113,7 +113,8 @@ namespace UnityEngine.Networking
         {
         }
 
-        // A texture sized from the PNG header (IHDR width and height); null when the data is not a PNG.
+        // A texture sized from the PNG header (IHDR width and height) and named by the URL's last
+        // segment; null when the data is not a PNG.
         public Texture2D texture
         {
             get
@@ -122,7 +123,10 @@ namespace UnityEngine.Networking
                 if (made is null && d is not null && d.Length >= 24 && d[0] == 0x89 && Encoding.ASCII.GetString(d, 1, 3) == "PNG"
                     && Encoding.ASCII.GetString(d, 12, 4) == "IHDR")
                 {
-                    made = new Texture2D(BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(20)));
+                    made = new Texture2D(BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(20)))
+                    {
+                        name = request.url.Substring(request.url.LastIndexOf('/') + 1),
+                    };
                 }
                 return made;
             }

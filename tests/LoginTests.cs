@@ -97,6 +97,7 @@ namespace Hotfix.Tests
             Assert.True(World.Until(() => World.Find("Window_Lobby") != null));
             long userId = UserComponent.Instance.User.UserId;
             Assert.NotEqual("", PlayerPrefs.GetString("WechatLoginToken"));
+            Assert.True(World.Until(() => World.Find("Window_Lobby/PlayerState/headImg").GetComponent<Image>().sprite?.name == "avatar.png"));
 
             ToLoginScreen();
             World.Do("click btnWechatLogin");

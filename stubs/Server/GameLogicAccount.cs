@@ -56,6 +56,8 @@ namespace Server
                         user = NewUser(null);
                         user.NickName = "微信用户" + user.UserId;
                         user.WechatCode = token;
+                        // A WeChat user has an avatar, which the pay platform's HTTP serves.
+                        user.Icon = Pay.AvatarAddress;
                     }
                     // Each log in by code answers a new token; the old one stops working.
                     user.WechatToken = "wx" + random.NextInt64().ToString("x16");

@@ -1,7 +1,8 @@
 // Stand-in for the pay platform, the billing service the game sells through: on loopback HTTP it
 // answers ChargeComponent's product list (a POST whose md5 sign it checks) and each order's pay
-// page; the game server makes orders in it and asks whether they are paid. Orders stay unpaid:
-// nothing but a test's own call to MarkPaid pays one.
+// page, and the avatar image the game server gives WeChat users as Icon; the game server makes orders
+// in it and asks whether they are paid. Orders stay unpaid: nothing but a test's own call to MarkPaid
+// pays one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,6 +50,10 @@ namespace Server
             Product(2302, "[周礼包]每周豪华礼包", 45, 800000, "[[101,20],[102,20],[103,10]]", "每周限购一次"),
         };
 
+        // A 16x16 one-colour PNG.
+        private static readonly byte[] Avatar = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAIAAACQkWg2AAAAFklEQVR42mOw6b1CEmIY1TCqYfhqAAD4CZ0QYvrQpgAAAABJRU5ErkJggg==");
+
         private static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         private readonly ServerSettings settings;
@@ -73,6 +78,7 @@ namespace Server
 
         public string ListAddress => Base + "list";
         public string OrderAddress => Base + "order";
+        public string AvatarAddress => Base + "avatar.png";
         private string Base => $"http://{IPAddress.Loopback}:{port}/";
 
         /// <summary>
@@ -214,6 +220,11 @@ namespace Server
                 Reply(context, 200, "application/json", JsonSerializer.Serialize(new ChargeModel { code = 1, data = Products }, json));
                 return;
             }
+            if (path == "avatar.png")
+            {
+                Reply(context, 200, "image/png", Avatar);
+                return;
+            }
             PayOrder order = path == "order" ? FindOrder(request.QueryString["id"]) : null;
             if (order == null)
             {
@@ -227,9 +238,13 @@ namespace Server
 
         private static void Reply(HttpListenerContext context, int status, string type, string text)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            Reply(context, status, type + "; charset=utf-8", Encoding.UTF8.GetBytes(text));
+        }
+
+        private static void Reply(HttpListenerContext context, int status, string type, byte[] bytes)
+        {
             context.Response.StatusCode = status;
-            context.Response.ContentType = type + "; charset=utf-8";
+            context.Response.ContentType = type;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
