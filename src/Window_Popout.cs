@@ -8,7 +8,7 @@ namespace ETHotfix
 {
     /// <summary>
     /// One popout for every notice: a text, and an OK button whose action depends on the message
-    /// it was last sent.
+    /// it was last sent; for the offline notice the close button does that action too.
     /// </summary>
     [UI((int)WinEnum.Win_Popout, "Windows/UFlux/Popout/Window_Popout")]
     public class Window_Popout : AWindow
@@ -18,6 +18,7 @@ namespace ETHotfix
         [TransformPath("BtnClose")] public Button BtnClose;
 
         private System.Action okAction;
+        private System.Action closeAction;
 
         public Window_Popout(string path) : base(path)
         {
@@ -26,7 +27,11 @@ namespace ETHotfix
         public override void Init()
         {
             base.Init();
-            BtnClose.onClick.AddListener(Close);
+            BtnClose.onClick.AddListener(() =>
+            {
+                Close();
+                closeAction?.Invoke();
+            });
             BtnOk.onClick.AddListener(() =>
             {
                 Close();
@@ -34,16 +39,17 @@ namespace ETHotfix
             });
         }
 
-        private void Show(string text, System.Action action)
+        private void Show(string text, System.Action action, bool onClose = false)
         {
             Content.text = text;
             okAction = action;
+            closeAction = onClose ? action : null;
         }
 
         [UIMessage((int)WinMsg.OffLineInfo)]
         private void OffLineInfo(UIMessageData data)
         {
-            Show("与服务器的连接已断开，请重新登录", () => ScreenViewManager.Inst.MainLayer.BeginNavTo(ScreenViewEnum.Login));
+            Show("与服务器的连接已断开，请重新登录", () => ScreenViewManager.Inst.MainLayer.BeginNavTo(ScreenViewEnum.Login), true);
         }
 
         [UIMessage((int)WinMsg.CustomMessage)]
