@@ -97,7 +97,7 @@ namespace MeldaVex.UI
 					BtnWeek.transform.Find("Label").GetComponent<Text>().color =  new Color(0.5529412f, 0.3529412f, 0.12941177f, 1f);
 					
 					//时间初始化
-					var weekEndTime = DateTime.Now.AddDays(6-Convert.ToInt16(DateTime.Now.DayOfWeek) + 2).Date;
+					var weekEndTime = DateTime.Now.AddDays((6-Convert.ToInt16(DateTime.Now.DayOfWeek) + 1) % 7 + 1).Date;
 					currentTime = DateTime.Now;
 					TimeCount   = (int)weekEndTime.Subtract(currentTime).TotalSeconds;            
 					Advertising.Find("Timer/Text").GetComponent<Text>().text = $"{TimeCount/3600}时{TimeCount % 3600 / 60}分{TimeCount % 3600 % 60}秒";
