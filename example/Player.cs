@@ -108,6 +108,13 @@ namespace Player
                     output.AppendLine("not found: " + arg);
                     return 0;
                 }
+                // click, type and toggle act on the widget of their kind.
+                Type widget = parts[0] == "click" ? typeof(Button) : parts[0] == "type" ? typeof(InputField) : parts[0] == "toggle" ? typeof(Toggle) : null;
+                if (widget != null && target.GetComponent(widget) == null)
+                {
+                    output.AppendLine("no " + widget.Name + ": " + arg);
+                    return 0;
+                }
             }
             switch (parts[0])
             {
