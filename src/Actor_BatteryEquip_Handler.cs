@@ -16,8 +16,9 @@ namespace ETHotfix
                 FlyingComponent.Instance.ShowTips(message.Message);
                 return;
             }
-            // The kept info changes first: InBattle places only a hero marked in battle, and the
-            // reward text counts the heroes in battle.
+            // The kept info changes first: the "BatteryInBattle" event's EquipBattery then places or
+            // removes the hero, InBattle placing only a hero marked in battle, and the reward text
+            // counts the heroes in battle.
             BatteryInfo battery = MapHelper.GetBatteryInfo(message.BatteryId);
             if (battery == null || battery.IsInBattle == message.IsInBattle)
             {
@@ -25,14 +26,6 @@ namespace ETHotfix
             }
             battery.IsInBattle = message.IsInBattle;
             Game.EventSystem.Run("BatteryInBattle", (int)message.BatteryId, message.IsInBattle);
-            if (message.IsInBattle)
-            {
-                BatteryComponent.Instance.InBattle(battery);
-            }
-            else
-            {
-                BatteryComponent.Instance.UnInBattle(battery);
-            }
             DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange);
             DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange, message, true);
             await ETTask.CompletedTask;

@@ -146,7 +146,15 @@ namespace ETHotfix
 
         public void EquipBattery(int batteryId,bool isInBattle)
         {
-
+            BatteryInfo battery = MapHelper.GetBatteryInfo(batteryId);
+            if (isInBattle)
+            {
+                InBattle(battery);
+            }
+            else
+            {
+                UnInBattle(battery);
+            }
         }
         /// <summary>
         /// 初始化进入你的场景所有战车
