@@ -108,6 +108,13 @@ namespace Player
                     output.AppendLine("not found: " + arg);
                     return 0;
                 }
+                // click, type and toggle act on the widget of their kind.
+                Type widget = parts[0] == "click" ? typeof(Button) : parts[0] == "type" ? typeof(InputField) : parts[0] == "toggle" ? typeof(Toggle) : null;
+                if (widget != null && target.GetComponent(widget) == null)
+                {
+                    output.AppendLine("no " + widget.Name + ": " + arg);
+                    return 0;
+                }
             }
             switch (parts[0])
             {
@@ -162,7 +169,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The active tree with what a person reads on it: texts, toggles, fills, slider values.
+        /// The active tree with what a person reads on it: texts, toggles, sprites, fills, slider values.
         /// </summary>
         public static void Show(Transform node, int depth, StringBuilder output)
         {
@@ -182,6 +189,10 @@ namespace Player
                 line.Append(toggle.isOn ? " [x]" : " [ ]");
             }
             Image image = node.GetComponent<Image>();
+            if (image != null && image.sprite != null)
+            {
+                line.Append(" sprite=").Append(image.sprite.name);
+            }
             if (image != null && image.fillAmount < 1)
             {
                 line.Append(" fill=").Append(image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));

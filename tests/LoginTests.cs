@@ -97,6 +97,7 @@ namespace Hotfix.Tests
             Assert.True(World.Until(() => World.Find("Window_Lobby") != null));
             long userId = UserComponent.Instance.User.UserId;
             Assert.NotEqual("", PlayerPrefs.GetString("WechatLoginToken"));
+            Assert.True(World.Until(() => World.Find("Window_Lobby/PlayerState/headImg").GetComponent<Image>().sprite?.name == "avatar.png"));
 
             ToLoginScreen();
             World.Do("click btnWechatLogin");
@@ -115,6 +116,10 @@ namespace Hotfix.Tests
             PlayerPrefs.SetString("WechatLoginToken", "stale");
             World.Do("click btnWechatLogin");
             SeesTip("登录已失效，请重新微信授权");
+            Assert.Null(World.Find("Window_Login/Load"));
+            Assert.Equal("", PlayerPrefs.GetString("WechatLoginToken"));
+            World.Do("click btnWechatLogin");
+            Assert.Equal("wxLogin()", AndroidJavaObject.Calls.Last());
 
             string address = LoginHelper.Address;
             GameServer gone = new GameServer(new ServerSettings { Port = 0 }) { Log = null };
