@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using BDFramework.DataListener;
 using ETHotfix;
 using Google.Protobuf.Collections;
@@ -17,7 +18,7 @@ namespace Hotfix.Tests
     {
         private static string Text(string path)
         {
-            return World.Find(path).GetComponent<Text>().text;
+            return World.Find(path)?.GetComponent<Text>().text;
         }
 
         private static long Gold()
@@ -31,11 +32,10 @@ namespace Hotfix.Tests
         private static UserState Start()
         {
             string account = World.NewAccount();
-            object bag = BagComponent.Instance?.ItemInfos;
             World.Login(account);
             UserState user = World.Server.Logic.FindUser(account);
             DataListenerService monsters = DataListenerServer.GetService("AutoRefreshMonster");
-            Assert.True(World.Until(() => BagComponent.Instance.ItemInfos != bag && user.Monster != null
+            Assert.True(World.Until(() => user.Monster != null
                 && monsters.GetData<RepeatedField<Monster>>(Msg.AutoRefreshMonster)?.Any(m => m.MonsterId == user.Monster.MonsterId) == true
                 && Text("MonsterName") == user.Monster.Name), "the first monster");
             return user;
@@ -83,7 +83,7 @@ namespace Hotfix.Tests
                 World.Do("tap body");
                 World.Frames(0.1f);
             }
-            Assert.True(World.Until(() => Text("GameInfo/1/Sum").EndsWith("击杀怪物</color>金币+" + reward)));
+            Assert.True(World.Until(() => Text("GameInfo/1/Sum")?.EndsWith("击杀怪物</color>金币+" + reward) == true));
             Assert.True(World.Until(() => World.Find("gold(Clone)") != null), "coins fly");
             Assert.True(World.Until(() => Gold() == user.Gold));
             Assert.True(World.Until(() => user.Monster != null && user.Monster.MonsterId != killed && Text("MonsterName") == user.Monster.Name));
@@ -115,6 +115,7 @@ namespace Hotfix.Tests
             World.Frames(2f);
             World.Do("click AutoFightButton");
             World.Frames(0.3f);
+            Thread.Sleep(300); // the last attacks reach the server
             long hits = (hp - user.MonsterHpLeft) / damage; // crits count double
             Assert.InRange(hits, 4, 10);
             long left = user.MonsterHpLeft;
@@ -134,8 +135,11 @@ namespace Hotfix.Tests
             World.Do("click FrenzyButton");
             Assert.True(World.Until(() => Text("FrenzyButton/Num") == "0" && World.Find("KuangBao") != null));
             Assert.Equal("30", Text("FrenzyButton/CoolDownTime/Time"));
+            World.Frames(0.5f); // the wait begun at the slow pace ends
+            Thread.Sleep(300);
             long hp = user.MonsterHpLeft;
             World.Frames(1f);
+            Thread.Sleep(300); // the last attacks reach the server
             long hits = (hp - user.MonsterHpLeft) / (GameLogic.AttackCost(user) * GameLogic.DamagePerCost);
             Assert.InRange(hits, 6, 20); // 0.125 s apart instead of 0.5
         }

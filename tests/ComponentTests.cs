@@ -25,9 +25,7 @@ namespace Hotfix.Tests
         [Fact]
         public void BagCountsFollowThePushedBagAndLocalChanges()
         {
-            object bag = BagComponent.Instance?.ItemInfos;
             World.Login(World.NewAccount());
-            Assert.True(World.Until(() => BagComponent.Instance.ItemInfos != bag)); // the server's bag first
             Push(new Actor_BagInfo { ItemInfos = { new ItemInfo { ItemId = 101, Num = 2 } } });
             Assert.Equal(2, BagComponent.Instance.GetItemNumByItemId(101));
             Assert.Equal(0, BagComponent.Instance.GetItemNumByItemId(102));

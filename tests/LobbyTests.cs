@@ -267,8 +267,7 @@ namespace Hotfix.Tests
             World.Find("Step4/BackGround").GetComponent<Button>().onClick.Invoke();
             Assert.True(Tip("请按照引导步骤来哦！"));
             Click("Step4/BackGround");
-            Assert.True(World.Until(() => World.Find("Window_Novice/Step5") != null));
-            Assert.NotNull(World.Find("AutoFightButton/btn"));
+            Assert.True(World.Until(() => World.Find("Window_Novice/Step5") != null && World.Find("AutoFightButton/btn") != null));
             UserState user = World.Server.Logic.FindUser(account);
             Click("Step5/BackGround");
             Assert.NotNull(World.Find("Window_Battery/NoviceGo"));

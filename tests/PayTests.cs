@@ -107,7 +107,9 @@ namespace Hotfix.Tests
             World.Do("toggle WeekGift");
             Assert.Equal("18元", Text("Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy/Text"));
             Assert.Equal("45元", Text("Window_DiscountStore/ScrollView/ItemPrefab_1/BtnBuy/Text"));
-            Assert.True(dayHours < 24 && int.Parse(Text("Window_DiscountStore/Advertising/Timer/Text").Split('时')[0]) >= 24);
+            int toMonday = (int)(DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7) - DateTime.Now).TotalHours; // 00:00 next Monday
+            Assert.True(dayHours < 24);
+            Assert.InRange(int.Parse(Text("Window_DiscountStore/Advertising/Timer/Text").Split('时')[0]), toMonday - 1, toMonday);
 
             World.Do("click Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy");
             Assert.Equal("[周礼包]每周礼包", Text("Window_Pay/Body/ProductName"));
@@ -269,7 +271,6 @@ namespace Hotfix.Tests
             World.Do("toggle DailyGift");
             World.Do("click Window_DiscountStore/ScrollView/ItemPrefab_0/BtnBuy");
             user.DayBuyChargeGoods.Add(2201); // bought meanwhile on another device
-            World.Do("toggle Window_Pay/Body/PayList/1");
             World.Do("click Window_Pay/Footer/BuyBtn");
             Assert.True(Tip("该礼包已购买"));
             Assert.Null(World.Find("Window_Pay/PayLoad"));

@@ -75,10 +75,12 @@ namespace Hotfix.Tests
         }
 
         /// <summary>
-        /// Back to the login screen (as the settings' switch account does), then logs in.
+        /// Back to the login screen (as the settings' switch account does), then logs in and waits
+        /// for the user's bag (until then the bag is the last user's).
         /// </summary>
         public static void Login(string account, string password = "pw")
         {
+            object bag = BagComponent.Instance?.ItemInfos;
             if (Find("Window_Login") == null)
             {
                 ScreenViewManager.Inst.MainLayer.BeginNavTo(Game.ScreenViewEnum.Login);
@@ -87,7 +89,7 @@ namespace Hotfix.Tests
             Do("type password " + password);
             Do("click btnLogin");
             Assert.True(Until(() => UserComponent.Instance.User?.NickName == account && Find("Window_Lobby/PlayerState/PlayerName/nickName") != null
-                && Find("nickName").GetComponent<UnityEngine.UI.Text>().text == account), "log in as " + account);
+                && Find("nickName").GetComponent<UnityEngine.UI.Text>().text == account && BagComponent.Instance.ItemInfos != bag), "log in as " + account);
         }
 
         public static string NewAccount()
