@@ -250,6 +250,22 @@ namespace Hotfix.Tests
         }
 
         [Fact]
+        public void RankingListsTheUsersByGoldRichestFirst()
+        {
+            UserState richer = NewUser();
+            richer.Gold = 2000000000; // above every other test's user
+            UserState viewer = NewUser();
+            viewer.Gold = 1000000000;
+            Click("Ranking/Ranking");
+            Assert.True(Shows("Window_Rank/ScrollView/ItemPrefab_0/NickName", richer.NickName));
+            Assert.Equal("2000000000", Text("Window_Rank/ScrollView/ItemPrefab_0/Gold"));
+            Assert.Equal(viewer.NickName, Text("Window_Rank/ScrollView/ItemPrefab_1/NickName"));
+            Assert.Equal("2", Text("Window_Rank/ScrollView/ItemPrefab_1/Rank"));
+            Click("Window_Rank/BtnClose");
+            Assert.Null(World.Find("Window_Rank"));
+        }
+
+        [Fact]
         public void TutorialStepsAdvanceAsClickedInsideTheirAreaOncePerUser()
         {
             string account = World.NewAccount();

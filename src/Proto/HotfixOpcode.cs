@@ -181,6 +181,12 @@ namespace ETHotfix
 	[Message(HotfixOpcode.TaskInfo)]
 	public partial class TaskInfo : IMessage {}
 
+	[Message(HotfixOpcode.Actor_GetUserRank)]
+	public partial class Actor_GetUserRank : IMessage {}
+
+	[Message(HotfixOpcode.RankInfo)]
+	public partial class RankInfo : IMessage {}
+
 	public static partial class HotfixOpcode
 	{
 		public const ushort C2G_Heartbeat = 10001;
@@ -239,5 +245,7 @@ namespace ETHotfix
 		public const ushort CardData = 10054;
 		public const ushort OnlineRewardItem = 10055;
 		public const ushort TaskInfo = 10056;
+		public const ushort Actor_GetUserRank = 10057;
+		public const ushort RankInfo = 10058;
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the lobby windows' answers (exchange, mails, sign-in, online
-// rewards, ZhaoCai cat, CunQian pig, week and month cards, red packets, tasks, global messages)
-// on small fixed tables. Currency and bag changes are pushed after the request like the others.
+// rewards, ZhaoCai cat, CunQian pig, week and month cards, red packets, tasks, ranking, global
+// messages) on small fixed tables. Currency and bag changes are pushed after the request like the others.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,6 +220,9 @@ namespace Server
                     break;
                 case Actor_OnkeyGetTaskReward _:
                     output.Add(OnekeyTaskReward(user));
+                    break;
+                case Actor_GetUserRank _:
+                    output.Add(Ranks());
                     break;
                 default:
                     handled = false;
@@ -682,6 +685,19 @@ namespace Server
                 }
             }
             return new Actor_OnkeyGetTaskReward { Rewards = { sum.Select(p => new ItemInfo { ItemId = p.Key, Num = p.Value }) } };
+        }
+
+        /// <summary>
+        /// The ranking: the users by gold, most first, at most 10.
+        /// </summary>
+        private Actor_GetUserRank Ranks()
+        {
+            Actor_GetUserRank answer = new Actor_GetUserRank();
+            foreach (UserState u in users.OrderByDescending(other => other.Gold).Take(10))
+            {
+                answer.Ranks.Add(new RankInfo { Rank = answer.Ranks.Count + 1, NickName = u.NickName ?? "", Gold = u.Gold });
+            }
+            return answer;
         }
     }
 }
