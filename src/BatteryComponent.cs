@@ -169,20 +169,21 @@ namespace ETHotfix
                 batterySeatsObj.SetActive(true);
             }
             // Heroes are placed on seat i by their position in the list, so the list order decides
-            // the seats. A sixth entry has no seat to go to.
+            // the seats. An entry past the fifth takes the lowest free seat.
             for (int i = 0; i < batteries.Count; i++)
             {
                 var battery = batteries[i];
 
                 if (battery.IsInBattle && battery.IsUnLock)
                 {
+                    int seat = idBatterys.ContainsKey(i) ? i : getPostion();
                     var prefabBattery = Resources.Load<GameObject>("Heros/" + battery.PrefabPath);
                     var heroET = ComponentFactory.CreateWithId<HeroET, Transform>(battery.BatteryId, GameObject.transform);
-                    heroET.GameObject.transform.position = idBatterys[i].RoleTransf.position;
+                    heroET.GameObject.transform.position = idBatterys[seat].RoleTransf.position;
                     GameObject go = UnityEngine.Object.Instantiate(prefabBattery, GameObject.transform);
                     go.transform.SetParent(heroET.GameObject.transform);
                     go.transform.localPosition = Vector3.zero;
-                    heroETs.Add(heroET,i);
+                    heroETs.Add(heroET,seat);
 
                     // The weapon path is "10" when no cannon info is set yet.
                     var weaponPath = (10).ToString();
@@ -214,18 +215,16 @@ namespace ETHotfix
 
         public void InBattle(BatteryInfo battery)
         {
-            if(heroETs.Count > 5)
+            if(heroETs.Count >= 5)
             {
                 return;
             }
             // Gets the lowest free seat. When all are taken it returns 0.
             int index = getPostion();
-            var heroET = ComponentFactory.CreateWithId<HeroET, Transform>(battery.BatteryId, GameObject.transform);
-            heroET.GameObject.transform.position = idBatterys[index].RoleTransf.position;
-            // The HeroET is created before this check, so a locked or benched battery still gets
-            // an entity that is never added to heroETs.
             if (battery.IsInBattle && battery.IsUnLock)
             {
+                var heroET = ComponentFactory.CreateWithId<HeroET, Transform>(battery.BatteryId, GameObject.transform);
+                heroET.GameObject.transform.position = idBatterys[index].RoleTransf.position;
                 var prefabBattery = Resources.Load<GameObject>("Heros/" + battery.PrefabPath);
                 GameObject go = UnityEngine.Object.Instantiate(prefabBattery, GameObject.transform);
                 go.transform.SetParent(heroET.GameObject.transform);

@@ -205,8 +205,7 @@ namespace ETHotfix {
 			Debug.Log("CoinPostion-->"+CoinTrans.transform.position.ToString());
 			Debug.Log("startPos-->"+startPos.ToString());
 			Vector3 seatCoinStartPos = new Vector3(startPos.x, startPos.y, 0);
-			// Shares pathPosts with OnShowCoins; because it runs synchronously, the buffer is
-			// copied before any coroutine can touch it.
+			// Runs synchronously, so the buffer is copied before anything else can touch it.
 			pathPosts.Clear();
 			pathPosts.Add(seatCoinStartPos);
 			// The midpoint sits right of and below the target so the Catmull-Rom path bends into
@@ -240,7 +239,8 @@ namespace ETHotfix {
 		{
 			Vector3 seatCoinStartPos = new Vector3(startPos.x, startPos.y, 0);
 
-			pathPosts.Clear();
+			// Each burst keeps its own path, since it is read again after every wait.
+			List<Vector3> pathPosts = new List<Vector3>();
 			pathPosts.Add(seatCoinStartPos);
 			pathPosts.Add(CoinTrans.transform.position);
 

@@ -33,6 +33,7 @@ namespace ETHotfix
         private CancellationTokenSource tokenSource = new CancellationTokenSource();
         private CancellationToken cancelLogin;
         private int AutoAttackCoroutine;
+        private int KuangBaoCoroutine;
         private int baseAttackPeriod = 500;
         private int KuangBaoAttackPeriod = 125;
         private int currentAttackPeriod = 500;
@@ -47,7 +48,7 @@ namespace ETHotfix
             DataListenerTools.AddListener(DataListenerServer.Create("AutoRefreshMonster"), (Msg)Msg.AutoRefreshMonster, (o)=> {
                 // A refresh replaces all current monsters. isAutoRefresh false means no coins and
                 // an immediate destroy without a new-monster request.
-                foreach (var monster in this.idMonsters.Values)
+                foreach (var monster in new List<MonsterET>(this.idMonsters.Values))
                 {
                     IEnumeratorTool.StartCoroutine(OnMonsterDead(monster, false, IsAutoAttack));
                 }
@@ -72,7 +73,7 @@ namespace ETHotfix
             DataListenerTools.AddListener(
                 DataListenerServer.Create("ManualRefreshMonster"),
                 (Msg)Msg.ManualRefreshMonster, o=> {
-                    foreach (var monster in idMonsters.Values)
+                    foreach (var monster in new List<MonsterET>(idMonsters.Values))
                     {
                         IEnumeratorTool.StartCoroutine(OnMonsterDead(monster, false, IsAutoAttack));
                     }
@@ -151,7 +152,8 @@ namespace ETHotfix
                     if (useItem.ItemId == 101)
                     {
                         currentAttackPeriod = KuangBaoAttackPeriod;
-                        IEnumeratorTool.StartCoroutine(OnCloseKuangBaoState((int)useItem.Value));
+                        IEnumeratorTool.StopCoroutine(KuangBaoCoroutine);
+                        KuangBaoCoroutine = IEnumeratorTool.StartCoroutine(OnCloseKuangBaoState((int)useItem.Value));
                     }
                 });
 
@@ -233,6 +235,7 @@ namespace ETHotfix
             }
             base.Dispose();
 
+            IEnumeratorTool.StopCoroutine(AutoAttackCoroutine);
             this.idMonsters.Clear();
 
             Instance = null;

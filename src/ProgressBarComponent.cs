@@ -162,6 +162,11 @@ namespace ETHotfix
         public override void Dispose()
         {
             base.Dispose();
+            foreach (ProgressBar progressBar in progressBars.Values)
+            {
+                progressBar.Dispose();
+            }
+            progressBars.Clear();
             Instance = null;
         }
     }

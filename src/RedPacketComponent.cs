@@ -111,7 +111,7 @@ namespace ETHotfix
             var progress = Progress;
             
             var count = MapHelper.GetInBattleCount();
-            var harmInfo = MapHelper.GetEquipedCannonMultipleInfo();
+            var harmInfo = MapHelper.GetEquipedCannonMultipleInfo() ?? new CannonMultipleInfo { Level = 10 };
 
             // If every tier is met, the loop never breaks and the target stays at index 2.
             int index = 2;
@@ -151,7 +151,7 @@ namespace ETHotfix
             var progress = Progress;
             
             var count = MapHelper.GetInBattleCount();
-            var harmInfo = MapHelper.GetEquipedCannonMultipleInfo();
+            var harmInfo = MapHelper.GetEquipedCannonMultipleInfo() ?? new CannonMultipleInfo { Level = 10 };
 
             var harm = progress.UserHarm;
             var codition = progress.RedPocketConfig[index].RedPocketCodition;

@@ -49,6 +49,11 @@ namespace Hotfix.Tests
             user.Monster.HP = user.MonsterHpLeft = 1000000;
         }
 
+        private static int Heroes()
+        {
+            return BatteryComponent.Instance.GameObject.GetComponentsInChildren<Transform>().Count(t => t.parent?.name == "HeroET"); // the hero models on the seats
+        }
+
         private static bool Tipped(string text)
         {
             return World.Until(() => World.Screen("Window_Flying").Contains(text));
@@ -223,6 +228,30 @@ namespace Hotfix.Tests
             Assert.Equal("12", BatteryComponent.Instance.CurrentWeapon);
             World.Do("click CannonMultipleButton");
             Assert.True(World.Until(() => World.Find("Window_CannonMultiple") == null));
+        }
+
+        [Fact]
+        public void ASixthListedHeroIsSeatedAndNoMoreThanFiveSit()
+        {
+            UserState user = Start();
+            foreach (BatteryInfo battery in user.Batteries)
+            {
+                battery.IsUnLock = true;
+            }
+            user.Batteries.Add(new BatteryInfo { BatteryId = 6, PrefabPath = "Hero1", IsUnLock = true, IsInBattle = true });
+            World.Login(user.Account);
+            World.Frames(0.2f);
+            Assert.Equal(2, Heroes()); // hero 6, sixth in the list, seated beside hero 1
+            World.Do("click BatteryButton");
+            Assert.True(World.Until(() => World.Find("Window_Battery") != null));
+            foreach (int id in new[] { 2, 3, 4, 5 }) // hero 5 finds all five seats taken
+            {
+                World.Do("click Hero" + id + "/InBattleButton");
+                Assert.True(World.Until(() => Text("Window_Battery/List/Hero" + id + "/State") == "已上阵"));
+            }
+            World.Frames(0.2f);
+            Assert.Equal(5, Heroes());
+            World.Do("click BatteryButton");
         }
 
         [Fact]

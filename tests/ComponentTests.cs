@@ -1,5 +1,7 @@
+using System.Linq;
 using ETHotfix;
 using Google.Protobuf.Collections;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -66,6 +68,27 @@ namespace Hotfix.Tests
             Assert.Equal(2, red.GetCanGetRedPacketIndex());
             Assert.Equal(0, red.GetNeedAttackCount());         // clamped, not -5
             Assert.Equal(-5, red.GetNeedAttackCount(2));
+
+            MapHelper.CannonMultipleInfos = new RepeatedField<CannonMultipleInfo>(); // none equipped: 10 a hero, as an attack counts
+            red.Progress.UserHarm = 150;
+            Assert.Equal(3, red.GetNeedAttackCount());
+            Assert.Equal(18, red.GetNeedAttackCount(2));
+        }
+
+        [Fact]
+        public void CoinsOfABurstKeepTheirPathWhenAnotherBurstStarts()
+        {
+            World.Login(World.NewAccount());
+            FlyingComponent flying = FlyingComponent.Instance;
+            Vector3 target = flying.CoinTrans.position;
+            flying.ShowCoins(target + new Vector3(-100, 0, 0), 4);
+            flying.ShowCoins(target + new Vector3(0, -1000, 0), 1);
+            World.Frames(0.3f); // the second burst's coin is past halfway by now
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.DoesNotContain(Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>()), t => t.name == "gold(Clone)" && t.position.y < target.y - 500);
+                World.Frames(0.05f);
+            }
         }
 
         [Fact]
