@@ -173,13 +173,13 @@ namespace ETHotfix
                 goldItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 1);
                 propItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 4);
 
-                // Each row of the list holds two offers, so the row count is Count/2 + 1. For
-                // example, 5 offers give 3 rows and 6 offers give 4 rows. The last row is half or
-                // fully empty and its slots get hidden in the index callback.
-                goldLoopListView2.InitListView(goldItemInfos.Count/2 + 1, OnGetGoldByIndex);
+                // Each row of the list holds two offers, so the row count is (Count + 1)/2. For
+                // example, 5 offers give 3 rows and 6 offers give 3 rows. A half-empty last row
+                // gets its free slot hidden in the index callback.
+                goldLoopListView2.InitListView((goldItemInfos.Count + 1)/2, OnGetGoldByIndex);
                 goldLoopListView2.RefreshAllShownItem();
                 
-                propLoopListView2.InitListView(propItemInfos.Count/2 + 1, OnGetPropByIndex);
+                propLoopListView2.InitListView((propItemInfos.Count + 1)/2, OnGetPropByIndex);
                 propLoopListView2.RefreshAllShownItem();
                 
                 _isGoldLoopListViewInit = true;
