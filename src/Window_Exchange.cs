@@ -168,8 +168,7 @@ namespace ETHotfix
                 goldItemInfos.Clear();
                 propItemInfos.Clear();
                 // Gold offers are the entries whose item id is 1, and prop offers are those whose
-                // item id is 4. The lists are built only on the first data arrival, so entries
-                // that show up later only appear after the window is recreated.
+                // item id is 4.
                 goldItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 1);
                 propItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 4);
 
@@ -186,9 +185,12 @@ namespace ETHotfix
             }
             else
             {
-                // Later data only redraws the rows already on screen. The row counts are not
-                // changed, so the lists must keep the size set up on the first pass.
+                // Later data replaces the offers and the row counts, then redraws the rows.
+                goldItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 1);
+                propItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 4);
+                goldLoopListView2.SetListItemCount((goldItemInfos.Count + 1)/2);
                 goldLoopListView2.RefreshAllShownItem();
+                propLoopListView2.SetListItemCount((propItemInfos.Count + 1)/2);
                 propLoopListView2.RefreshAllShownItem();
             }
         }

@@ -72,6 +72,11 @@ namespace Hotfix.Tests
             Assert.True(Tip("红钻不足，无法兑换"));
             Assert.Equal(410, user.RedDiamond);
 
+            Click("GoldBtn/BtnName"); // 圣剑x3, 10 a day: the new offers redraw the list
+            Click("ScrollView_Item/ItemPrefab_1/Item1/PayButton");
+            Click("Window_Popout/BtnOk");
+            Assert.True(Shows("ScrollView_Item/ItemPrefab_1/Item1/TextLimit", "当日可领取9次"));
+
             Click("PocketButton");
             Assert.True(Shows("Window_Pocket/101/Amount", "5"));
         }
