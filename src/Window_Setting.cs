@@ -89,7 +89,7 @@ namespace ETHotfix
 
         /// <summary>
         /// Set while the account tab is showing so a repeated on-event does not refill the account
-        /// fields; the settings tab clears it.
+        /// fields; the settings tab and each open clear it.
         /// </summary>
         public bool isAccount;
 
@@ -248,8 +248,10 @@ namespace ETHotfix
         {
             base.Open();
             // If the account toggle is already on, this raises no event, so the panels are also
-            // set directly here.
+            // set directly here, and the account handler is called to refresh the fields.
+            isAccount = false;
             BtnAccount.isOn = true;
+            BtnAccount.onValueChanged.Invoke(true);
             SettingPlane.gameObject.SetActive(false);
             AccountPlane.gameObject.SetActive(true);
             KeFu.gameObject.SetActive(false);

@@ -149,6 +149,12 @@ namespace Hotfix.Tests
             World.Do("toggle BtnOnKeyGet/BtnAccount");
             Assert.Equal(account, Label("Content/Account/UserName/Text"));
             Assert.Equal(UserComponent.Instance.User.UserId.ToString(), Label("Content/Account/UserID/ID"));
+            World.Do("click Window_Setting/BtnClose");
+            long gold = UserComponent.Instance.User.Gold;
+            World.Do("tap body");
+            Assert.True(World.Until(() => UserComponent.Instance.User.Gold != gold));
+            World.Do("click TopHead/SetButton");
+            Assert.Equal(UserComponent.Instance.User.Gold.ToString(), Label("Content/Account/Gold/Text"));
 
             World.Do("toggle BtnOnKeyGet/BtnSetting");
             bool music = SoundComponent.Instance.MusicMute, sound = SoundComponent.Instance.SoundMute;
