@@ -636,10 +636,6 @@ namespace ETHotfix
                 }
                 btnDayList.Find("1/next").gameObject.SetActive(true);
             }
-            // The success listener in Init has already called ShowItemGet with these rewards
-            // before calling this method. Together the two calls show the reward popup twice per
-            // claim.
-            ItemGetComponent.Instance.ShowItemGet(SignReward.SignRewards);
         }
         
         private void showSignData(Actor_GetSign signData, Transform btnDayList)
