@@ -119,6 +119,7 @@ namespace ETHotfix
         int MonsterLevel = 1;
         bool IsAutoFight;
         int LiveTime;
+        int BossLiveTimeCoroutine;
         bool IsAlive = true;
         List<long> GoldLog;
         #region
@@ -264,13 +265,14 @@ namespace ETHotfix
                     GoldRewardText.text = (monster.Level * multiple * drillLength).ToString() ?? "";
                     MonsterNameText.text = monster.Name;
                     GameBossTrans.gameObject.SetActive(monster.IsBoos);
-                    // Each boss refresh starts a new OnBossLiveTime coroutine; a coroutine still
-                    // running from an earlier boss keeps counting the same shared LiveTime.
+                    // Each boss refresh stops the OnBossLiveTime coroutine of an earlier boss and
+                    // starts a new one, so only one counts the shared LiveTime.
                     if (monster.IsBoos)
                     {
                         IsAlive = true;
                         LiveTime = monster.LiveTime;
-                        IEnumeratorTool.StartCoroutine(OnBossLiveTime());
+                        IEnumeratorTool.StopCoroutine(BossLiveTimeCoroutine);
+                        BossLiveTimeCoroutine = IEnumeratorTool.StartCoroutine(OnBossLiveTime());
                     }
                 }
                 // A freshly spawned monster always starts at full health on the bar.
@@ -301,7 +303,8 @@ namespace ETHotfix
                     {
                         IsAlive = true;
                         LiveTime = monster.LiveTime;
-                        IEnumeratorTool.StartCoroutine(OnBossLiveTime());
+                        IEnumeratorTool.StopCoroutine(BossLiveTimeCoroutine);
+                        BossLiveTimeCoroutine = IEnumeratorTool.StartCoroutine(OnBossLiveTime());
                     }
                 }
                 MonsterHpImagebar.fillAmount = 1;
