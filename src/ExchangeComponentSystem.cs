@@ -26,18 +26,16 @@ namespace ETHotfix
 		public void Awake()
 		{
 			Instance = this;
+			//监听兑换信息
+			DataListenerTools.AddListener<Actor_ExchangeInfo>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AllExchangeInfo, (p) => {
+				ExchangeInfos = p.ExchangeInfos;
+			});
 		}
 
 		public void GetExchangeInfo()
 		{
 			Actor_ExchangeInfo request = new Actor_ExchangeInfo();
-			// Each call adds another listener, so repeated calls stack handlers for the same
-			// message.
 			SessionComponent.Instance.Session.Send(request);
-			//监听兑换信息
-			DataListenerTools.AddListener<Actor_ExchangeInfo>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AllExchangeInfo, (p) => {
-				ExchangeInfos = p.ExchangeInfos;
-			});
 		}
 
 		/// <summary>
