@@ -238,6 +238,7 @@ namespace ETHotfix
             });
             DataListenerTools.AddListener(DataListenerComponent.Instance.CustomDataListenerServer, Msg.AutoAttackChange, (object state) =>
             {
+                IsAutoFight = (bool)state;
                 AutoAttackButton.transform.Find("btn").gameObject.SetActive((bool)state);
             });
             // Sync the highlight with the starting value, since the listener above only fires on
