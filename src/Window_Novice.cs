@@ -44,9 +44,8 @@ namespace ETHotfix
             // The step string is used three ways: as a child-name suffix, as part of an audio
             // path, and parsed as an int. It must therefore be a plain integer such as "3".
             Transform trans = Transform.Find("Step"+step);
-            // trans.name is read here before the null check below, so a step with no matching
-            // child fails on this line.
-            Log.Info(trans.name);
+            // A step with no matching child logs null and is ignored below.
+            Log.Info(trans?.name);
             if (trans != null)
             {
                 // Every child is hidden, including any "Hand" or other helper under the root,
