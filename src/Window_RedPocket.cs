@@ -40,6 +40,7 @@ namespace ETHotfix
         /// Countdown in seconds used by closeUI; reset to 3 each time the coroutine starts.
         /// </summary>
         private int time = 3;
+        private int closeUICoroutine;
 
         public Window_RedPocket(string path) : base(path)
         {
@@ -123,7 +124,8 @@ namespace ETHotfix
                         FlyingComponent.Instance.ShowTips("成功领取" + UserRedPocketReward.RedPocket.ToString() + "红钻(=" +
                                                           (UserRedPocketReward.RedPocket / 10000f).ToString() +
                                                           "元)");
-                        IEnumeratorTool.StartCoroutine(closeUI());
+                        IEnumeratorTool.StopCoroutine(closeUICoroutine);
+                        closeUICoroutine = IEnumeratorTool.StartCoroutine(closeUI());
                     }
                 });
 
@@ -149,7 +151,8 @@ namespace ETHotfix
             {
                 OpenRedPocket.Find("RewardImage").gameObject.SetActive(true);
                 // Opening the envelope manually also starts the auto-hide countdown.
-                IEnumeratorTool.StartCoroutine(closeUI());
+                IEnumeratorTool.StopCoroutine(closeUICoroutine);
+                closeUICoroutine = IEnumeratorTool.StartCoroutine(closeUI());
             });
 
             //自动领取按钮
@@ -159,8 +162,7 @@ namespace ETHotfix
 
         /// <summary>
         /// Hides the opened envelope about 3 seconds after start: the loop runs for time 3,2,1,0
-        /// with one-second waits, hiding at 0. Starting it again while running resets the shared
-        /// counter, so both runs hide at the same moment.
+        /// with one-second waits, hiding at 0. Starting it again stops the earlier run first.
         /// </summary>
         IEnumerator closeUI()
         {
