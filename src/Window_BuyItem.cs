@@ -176,7 +176,7 @@ namespace ETHotfix
 
                         FlyingComponent.Instance.ShowTips("兑换成功！");
                     }
-                    else
+                    else if (p.Error != 0)
                     {
                         FlyingComponent.Instance.ShowTips(p.Message);
                     }
