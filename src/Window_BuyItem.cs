@@ -316,13 +316,12 @@ namespace ETHotfix
                 itemDescription.text = "使用后延缓某些怪物逃跑的时间";
                 maxCanBuyCount = (int)UserComponent.Instance.User.RedDiamond / (int)exchangeInfo.Num;
                 maxCanBuyCount = maxCanBuyCount > 50 ? 50 : maxCanBuyCount;
-                // Here the text is set before the clamp, so at zero affordability it shows 1/0
-                // while the stored count is 0.
-                numIpt.text = currentNum.ToString() + "/" + maxCanBuyCount.ToString();
+                // The count is clamped before it is shown, as for the frenzy card.
                 if (currentNum > maxCanBuyCount)
                 {
                     currentNum = maxCanBuyCount;
                 }
+                numIpt.text = currentNum.ToString() + "/" + maxCanBuyCount.ToString();
 
                 CurrentNum.text = itemInfo == null ? 0.ToString() : itemInfo.Num.ToString();
             }
