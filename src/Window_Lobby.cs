@@ -621,7 +621,7 @@ namespace ETHotfix
             char[] arr = message.ToCharArray();
             foreach (char c in arr)
             {
-                myFont.GetCharacterInfo(c, out characterInfo, tex.fontSize);
+                myFont.GetCharacterInfo(c, out characterInfo, tex.fontSize, tex.fontStyle);
                 totalLength += characterInfo.advance;
             }
             return totalLength;

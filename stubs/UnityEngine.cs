@@ -1132,7 +1132,7 @@ namespace UnityEngine
     // Every glyph advances half the font size.
     public sealed class Font : Object
     {
-        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style = FontStyle.Normal)
         {
             info = new CharacterInfo { advance = (int)Math.Round(size / 2.0, MidpointRounding.AwayFromZero) };
             return true;
