@@ -168,27 +168,29 @@ namespace ETHotfix
                 goldItemInfos.Clear();
                 propItemInfos.Clear();
                 // Gold offers are the entries whose item id is 1, and prop offers are those whose
-                // item id is 4. The lists are built only on the first data arrival, so entries
-                // that show up later only appear after the window is recreated.
+                // item id is 4.
                 goldItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 1);
                 propItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 4);
 
-                // Each row of the list holds two offers, so the row count is Count/2 + 1. For
-                // example, 5 offers give 3 rows and 6 offers give 4 rows. The last row is half or
-                // fully empty and its slots get hidden in the index callback.
-                goldLoopListView2.InitListView(goldItemInfos.Count/2 + 1, OnGetGoldByIndex);
+                // Each row of the list holds two offers, so the row count is (Count + 1)/2. For
+                // example, 5 offers give 3 rows and 6 offers give 3 rows. A half-empty last row
+                // gets its free slot hidden in the index callback.
+                goldLoopListView2.InitListView((goldItemInfos.Count + 1)/2, OnGetGoldByIndex);
                 goldLoopListView2.RefreshAllShownItem();
                 
-                propLoopListView2.InitListView(propItemInfos.Count/2 + 1, OnGetPropByIndex);
+                propLoopListView2.InitListView((propItemInfos.Count + 1)/2, OnGetPropByIndex);
                 propLoopListView2.RefreshAllShownItem();
                 
                 _isGoldLoopListViewInit = true;
             }
             else
             {
-                // Later data only redraws the rows already on screen. The row counts are not
-                // changed, so the lists must keep the size set up on the first pass.
+                // Later data replaces the offers and the row counts, then redraws the rows.
+                goldItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 1);
+                propItemInfos = ExchangeComponent.Instance.ExchangeInfos.ToList().FindAll(o => o.ItemInfo.ItemId == 4);
+                goldLoopListView2.SetListItemCount((goldItemInfos.Count + 1)/2);
                 goldLoopListView2.RefreshAllShownItem();
+                propLoopListView2.SetListItemCount((propItemInfos.Count + 1)/2);
                 propLoopListView2.RefreshAllShownItem();
             }
         }

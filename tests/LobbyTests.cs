@@ -72,6 +72,11 @@ namespace Hotfix.Tests
             Assert.True(Tip("红钻不足，无法兑换"));
             Assert.Equal(410, user.RedDiamond);
 
+            Click("GoldBtn/BtnName"); // 圣剑x3, 10 a day: the new offers redraw the list
+            Click("ScrollView_Item/ItemPrefab_1/Item1/PayButton");
+            Click("Window_Popout/BtnOk");
+            Assert.True(Shows("ScrollView_Item/ItemPrefab_1/Item1/TextLimit", "当日可领取9次"));
+
             Click("PocketButton");
             Assert.True(Shows("Window_Pocket/101/Amount", "5"));
         }
@@ -263,6 +268,24 @@ namespace Hotfix.Tests
             Assert.Equal("2", Text("Window_Rank/ScrollView/ItemPrefab_1/Rank"));
             Click("Window_Rank/BtnClose");
             Assert.Null(World.Find("Window_Rank"));
+        }
+
+        [Fact]
+        public void ABossSummonedAfterAnotherLeftCountsOneSecondASecond()
+        {
+            UserState user = NewUser();
+            user.AddItem(GameLogic.ItemSummonBoss, 2);
+            Click("PocketButton");
+            Assert.True(Shows("BossButton/Num", "2"));
+            Click("MainButton");
+            Click("BossButton");
+            Assert.True(World.Until(() => user.Monster?.IsBoos == true && Text("BossButton/Num") == "1"));
+            user.BossDeadline = DateTime.UtcNow; // the first boss leaves while its timer runs
+            World.Frames(0.1f);
+            Click("BossButton");
+            Assert.True(World.Until(() => Text("BossButton/Num") == "0"));
+            World.Frames(3);
+            Assert.InRange(int.Parse(Text("Boss/Time/TimeNum")), 56, 58);
         }
 
         [Fact]
