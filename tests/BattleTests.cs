@@ -155,9 +155,9 @@ namespace Hotfix.Tests
             UserState user = Start();
             user.AddItem(GameLogic.ItemFreeze, 1);
             user.AddItem(GameLogic.ItemSword, 1);
-            user.AddItem(GameLogic.ItemSummonBoss, 1);
+            user.AddItem(GameLogic.ItemSummonBoss, 2);
             World.Do("click PocketButton");
-            Assert.True(World.Until(() => Text("BossButton/Num") == "1"));
+            Assert.True(World.Until(() => Text("BossButton/Num") == "2"));
             World.Do("click MainButton");
 
             World.Do("click FrozenButton");
@@ -258,9 +258,9 @@ namespace Hotfix.Tests
         public void AnAttackOnABossWhoseTimeRanOutBringsAManualRefresh()
         {
             UserState user = Start();
-            user.AddItem(GameLogic.ItemSummonBoss, 1);
+            user.AddItem(GameLogic.ItemSummonBoss, 2);
             World.Do("click PocketButton");
-            Assert.True(World.Until(() => Text("BossButton/Num") == "1"));
+            Assert.True(World.Until(() => Text("BossButton/Num") == "2"));
             World.Do("click MainButton");
             World.Do("click BossButton");
             Assert.True(World.Until(() => user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name));
@@ -271,6 +271,11 @@ namespace Hotfix.Tests
             Assert.True(World.Until(() => user.Monster != null && !user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name
                 && DataListenerServer.GetService("ManualRefreshMonster").GetData<RepeatedField<Monster>>(Msg.ManualRefreshMonster)?.Any(m => m.MonsterId == user.Monster.MonsterId) == true));
             Assert.NotEqual(boss, user.Monster.MonsterId);
+
+            World.Do("click BossButton"); // the first boss's timer must not count this one's time too
+            Assert.True(World.Until(() => user.Monster.IsBoos && Text("MonsterName") == user.Monster.Name));
+            World.Frames(3);
+            Assert.InRange(int.Parse(Text("Boss/Time/TimeNum")), 56, 58);
         }
 
         [Fact]

@@ -271,24 +271,6 @@ namespace Hotfix.Tests
         }
 
         [Fact]
-        public void ABossSummonedAfterAnotherLeftCountsOneSecondASecond()
-        {
-            UserState user = NewUser();
-            user.AddItem(GameLogic.ItemSummonBoss, 2);
-            Click("PocketButton");
-            Assert.True(Shows("BossButton/Num", "2"));
-            Click("MainButton");
-            Click("BossButton");
-            Assert.True(World.Until(() => user.Monster?.IsBoos == true && Text("BossButton/Num") == "1"));
-            user.BossDeadline = DateTime.UtcNow; // the first boss leaves while its timer runs
-            World.Frames(0.1f);
-            Click("BossButton");
-            Assert.True(World.Until(() => Text("BossButton/Num") == "0"));
-            World.Frames(3);
-            Assert.InRange(int.Parse(Text("Boss/Time/TimeNum")), 56, 58);
-        }
-
-        [Fact]
         public void TutorialStepsAdvanceAsClickedInsideTheirAreaOncePerUser()
         {
             string account = World.NewAccount();
