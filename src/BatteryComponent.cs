@@ -186,7 +186,7 @@ namespace ETHotfix
                     heroETs.Add(heroET,seat);
 
                     // The weapon path is "10" when no cannon info is set yet.
-                    var weaponPath = (10).ToString();
+                    var weaponPath = "10";
                     if (CurrentCannonMultipleInfo != null)
                     {
                         weaponPath = CurrentCannonMultipleInfo.PrefabPath;
@@ -230,7 +230,7 @@ namespace ETHotfix
                 go.transform.SetParent(heroET.GameObject.transform);
                 go.transform.localPosition = Vector3.zero;
 
-                var weaponPath = (10).ToString();
+                var weaponPath = "10";
                 if (CurrentCannonMultipleInfo != null)
                 {
                     weaponPath = CurrentCannonMultipleInfo.PrefabPath;

@@ -162,11 +162,10 @@ namespace ETHotfix
             {
                 return;
             }
-            // The vip flag picks a different WinMsg value, which replaces ShowGetItem for this
-            // message.
-            int Type = isVip ? 17 : 5;
+            // The vip flag picks ShowVipGetItem in place of ShowGetItem for this message.
+            WinMsg type = isVip ? WinMsg.ShowVipGetItem : WinMsg.ShowGetItem;
             UIManager.Inst.ShowWindow(WinEnum.Win_Get, true, UILayer.Top);
-            UIMessageData messageData = new UIMessageData((WinMsg)Type, dic);
+            UIMessageData messageData = new UIMessageData(type, dic);
             BDFramework.Mgr.ManagerBase<BDFramework.UFlux.UIManager, BDFramework.UFlux.UIAttribute>.Inst?.SendMessage(BDFramework.UI.WinEnum.Win_Get, messageData);
 
         }

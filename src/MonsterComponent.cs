@@ -45,7 +45,7 @@ namespace ETHotfix
             lop.enabled = false;
             #region 自动刷新怪物监听
 
-            DataListenerTools.AddListener(DataListenerServer.Create("AutoRefreshMonster"), (Msg)Msg.AutoRefreshMonster, (o)=> {
+            DataListenerTools.AddListener(DataListenerServer.Create("AutoRefreshMonster"), Msg.AutoRefreshMonster, (o)=> {
                 // A refresh replaces all current monsters. isAutoRefresh false means no coins and
                 // an immediate destroy without a new-monster request.
                 foreach (var monster in new List<MonsterET>(this.idMonsters.Values))
@@ -72,7 +72,7 @@ namespace ETHotfix
 
             DataListenerTools.AddListener(
                 DataListenerServer.Create("ManualRefreshMonster"),
-                (Msg)Msg.ManualRefreshMonster, o=> {
+                Msg.ManualRefreshMonster, o=> {
                     foreach (var monster in new List<MonsterET>(idMonsters.Values))
                     {
                         IEnumeratorTool.StartCoroutine(OnMonsterDead(monster, false, IsAutoAttack));
@@ -95,7 +95,7 @@ namespace ETHotfix
 
             DataListenerTools.AddListener(
                 DataListenerComponent.Instance.ProtoDataListenerServer,
-                (Msg)Msg.AttackMonster,
+                Msg.AttackMonster,
                 (Actor_AttackMonster response) => {
                     // Only successful attacks shake or kill here. Damage text and the hit effect
                     // come from each MonsterET's own listener on the same message.
@@ -128,11 +128,10 @@ namespace ETHotfix
             #region 状态监听
             DataListenerTools.AddListener(
                 DataListenerComponent.Instance.CustomDataListenerServer,
-                (Msg)Msg.AutoAttackChange, 
+                Msg.AutoAttackChange, 
                     (state) => {
                         // The payload must be a bool, or the cast throws.
-                        bool AutoAttackChange = (bool)state;
-                        IsAutoAttack = AutoAttackChange;
+                        IsAutoAttack = (bool)state;
                     });
             #endregion
 
@@ -140,7 +139,7 @@ namespace ETHotfix
 
             DataListenerTools.AddListener(
                 DataListenerComponent.Instance.ProtoDataListenerServer,
-                (Msg)Msg.UseItem,
+                Msg.UseItem,
                 (Actor_UseItem useItem) => {
                     if (useItem.Error != ErrorCode.ERR_Success)
                     {
@@ -257,8 +256,8 @@ namespace ETHotfix
             
             // The key is added before SetData, and the new model is published so the UI can
             // refresh.
-            DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer,(Msg)(int)Msg.RefreshUI);
-            DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, (Msg)(int)Msg.RefreshUI,monster.MonsterObj);
+            DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer,Msg.RefreshUI);
+            DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.RefreshUI,monster.MonsterObj);
             
         }
 

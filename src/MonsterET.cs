@@ -56,7 +56,7 @@ namespace ETHotfix
             // id. Dispose removes the listener.
             DataListenerTools.AddListener<Actor_AttackMonster>(
                 DataListenerComponent.Instance.ProtoDataListenerServer,
-                (Msg)Msg.AttackMonster,
+                Msg.AttackMonster,
                 OnAttackerMonster);
         }
 
@@ -204,7 +204,7 @@ namespace ETHotfix
             trackEntry = null;
             
             DataListenerTools.RemoveListener<Actor_AttackMonster>(DataListenerComponent.Instance.ProtoDataListenerServer,
-                (Msg)Msg.AttackMonster,
+                Msg.AttackMonster,
                 OnAttackerMonster);
         }
     }

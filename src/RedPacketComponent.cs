@@ -43,7 +43,7 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_AttackMonster>(
                 DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AttackMonster, o =>
                 {
-                    if (o.Error == 0)
+                    if (o.Error == ErrorCode.ERR_Success)
                     {
                         // Local damage estimate per successful hit: in-battle count times the
                         // equipped cannon level, or times 10 when no cannon info exists. For
@@ -59,7 +59,7 @@ namespace ETHotfix
                         // Hits that arrive before the first progress snapshot are not counted.
                         if (Progress != null)
                         {
-                            Progress.UserHarm += count * (int)harm;
+                            Progress.UserHarm += count * harm;
                             
                             //开启自动领取红包，判断能否领取
                             if (IsAutoGet)

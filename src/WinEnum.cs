@@ -1,8 +1,8 @@
 namespace BDFramework.UI
 {
     /// <summary>
-    /// Window ids. The numbered ones are posted as plain ints on the ChangeWindow service or
-    /// written as literals in [UI]; two names for one window share one value.
+    /// Window ids. The numbered ones are posted as ints on the ChangeWindow service; two names
+    /// for one window share one value.
     /// </summary>
     public enum WinEnum
     {
@@ -39,8 +39,7 @@ namespace BDFramework.UI
     }
 
     /// <summary>
-    /// UI messages. ShowGetItem is 5 and its vip form 17 (ItemGetComponent sends them as numbers);
-    /// a message handled under one name and sent under another shares one value.
+    /// UI messages; a message handled under one name and sent under another shares one value.
     /// </summary>
     public enum WinMsg
     {

@@ -170,13 +170,13 @@ namespace ETHotfix
                     // Every window hears every exchange reply: success closes only the window
                     // showing the same item, but the failure message is shown even for replies
                     // about other items.
-                    if (p.Error == 0 && p.ItemInfo.ItemId == itemId)
+                    if (p.Error == ErrorCode.ERR_Success && p.ItemInfo.ItemId == itemId)
                     {
                         Close();
 
                         FlyingComponent.Instance.ShowTips("兑换成功！");
                     }
-                    else if (p.Error != 0)
+                    else if (p.Error != ErrorCode.ERR_Success)
                     {
                         FlyingComponent.Instance.ShowTips(p.Message);
                     }
@@ -270,7 +270,7 @@ namespace ETHotfix
                     currentNum = maxCanBuyCount;
                 }
                 numIpt.text = currentNum.ToString() + "/" + maxCanBuyCount.ToString();
-                CurrentNum.text = itemInfo == null ? 0.ToString() : itemInfo.Num.ToString();
+                CurrentNum.text = itemInfo == null ? "0" : itemInfo.Num.ToString();
             }
         }
         
@@ -323,7 +323,7 @@ namespace ETHotfix
                 }
                 numIpt.text = currentNum.ToString() + "/" + maxCanBuyCount.ToString();
 
-                CurrentNum.text = itemInfo == null ? 0.ToString() : itemInfo.Num.ToString();
+                CurrentNum.text = itemInfo == null ? "0" : itemInfo.Num.ToString();
             }
         }
     }

@@ -108,7 +108,7 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_ExchangeItem>(DataListenerComponent.Instance.ProtoDataListenerServer,
                 Msg.ExchangeItem, p =>
                 {
-                    if (p.Error == 0)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
                         FlyingComponent.Instance.ShowTips("兑换成功！");
                         //兑换道具

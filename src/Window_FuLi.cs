@@ -90,11 +90,10 @@ namespace ETHotfix
             for (int i = 0; i < BtnDays.Count; i++)
             {
                 // Buttons are wired in Day1..Day7 order, so the list position plus 1 is the day
-                // number sent to the server. buttonIndex is a per-iteration copy so each lambda
+                // number sent to the server. index is a per-iteration copy so each lambda
                 // captures its own value.
                 int index = i + 1;
-                int buttonIndex = i;
-                BtnDays[buttonIndex].onClick.AddListener(() =>
+                BtnDays[i].onClick.AddListener(() =>
                 {
                     Actor_GetSignReward msg = new Actor_GetSignReward();
                     msg.Day = index;
@@ -114,7 +113,7 @@ namespace ETHotfix
                 {
                     // On success the reward is shown and the slots update locally. There is no
                     // re-request to the server; the error path only shows the server's message.
-                    if (p.Error == (int) ErrorCode.ERR_Success)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
                         ItemGetComponent.Instance.ShowItemGet(p.SignRewards);
                         SignReward = p;
@@ -130,10 +129,10 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_GetOnlineReward>(DataListenerComponent.Instance.ProtoDataListenerServer,
                 Msg.GetOnlineReward, p =>
                 {
-                    if (p.Error == (int) ErrorCode.ERR_Success)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
                         //奖励飘物接口
-                        ItemGetComponent.Instance.ShowItemGet((int)(p.Rewards[0]).ItemId, (int)p.Rewards[0].Num);
+                        ItemGetComponent.Instance.ShowItemGet((int)p.Rewards[0].ItemId, (int)p.Rewards[0].Num);
                         // Asks for the full online state again, so ShowOnlineUI redraws every tier
                         // instead of patching one.
                         SessionComponent.Instance.Session.Send(new Actor_OnlineRewardData());
@@ -149,7 +148,7 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_GetZhaoCaiReward>(DataListenerComponent.Instance.ProtoDataListenerServer,
                 Msg.GetZhaoCaiReward, p =>
                 {
-                    if (p.Error == (int) ErrorCode.ERR_Success)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
                         ItemGetComponent.Instance.ShowItemGet((int) ItemType.Gold, (int) p.Gold);
                         // The cat state is refetched after a claim, so score, gold and countdown
@@ -170,9 +169,9 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_GetUserCardReward>(DataListenerComponent.Instance.ProtoDataListenerServer,
                 Msg.GetCardReward, p =>
                 {
-                    if (p.Error == (int) ErrorCode.ERR_Success)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
-                        ItemGetComponent.Instance.ShowItemGet((int) p.Gold, (int) 0, (int) 0, p.Items);
+                        ItemGetComponent.Instance.ShowItemGet((int) p.Gold, 0, 0, p.Items);
                         // The card state is refetched so the button switches to its claimed text.
                         SessionComponent.Instance.Session.Send(new Actor_GetUserCardInfo());
                     }

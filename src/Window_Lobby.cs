@@ -284,7 +284,7 @@ namespace ETHotfix
             DataListenerTools.AddListener<Actor_AttackMonster>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AttackMonster, (o) =>
             {
                 //攻击无错误时更新进度条
-                if (o.Error == 0)
+                if (o.Error == ErrorCode.ERR_Success)
                 {
                     // Progress is redrawn only for attacks the server reports without an error.
                     ShowRedPocketProgressUI();
@@ -510,7 +510,7 @@ namespace ETHotfix
             // UserComponent sees the same values shown here.
             UserComponent.Instance.User = userInfo.User;
             txtRedDiamond.text = userInfo.User.RedDiamond.ToString();
-            txtGoldCoin.text = txtGoldCoin.text = userInfo.User.Gold < 10000000 ? userInfo.User.Gold.ToString() : ((userInfo.User.Gold / 10000f).ToString("#0.00")+"万");
+            txtGoldCoin.text = userInfo.User.Gold < 10000000 ? userInfo.User.Gold.ToString() : ((userInfo.User.Gold / 10000f).ToString("#0.00")+"万");
             this.txtVip.text = "VIP " + userInfo.User.VIP.ToString();
             this.txtNickName.text = userInfo.User.NickName;
 

@@ -13,7 +13,7 @@ using TMPro;
 
 namespace ETHotfix
 {
-    [UI(4, "Windows/UFlux/Lobby/Window_LobbyMenu")]
+    [UI((int)WinEnum.Win_LobbyMenu, "Windows/UFlux/Lobby/Window_LobbyMenu")]
     public class Window_LobbyMenu : AWindow
     {
         /// <summary>
@@ -165,7 +165,7 @@ namespace ETHotfix
             {
                 // Effects play only for a successful use. Items other than 101, 102 and 103 play
                 // nothing.
-                if (data.Error == 0)
+                if (data.Error == ErrorCode.ERR_Success)
                 {
                     if (data.ItemId == 101)
                     {
@@ -208,9 +208,9 @@ namespace ETHotfix
         private void OnBtnCannonMultipleClick()
         {
             var pipe = DataListenerServer.GetService("ChangeWindow");
-            // Each menu button posts its own value on the ChangeWindow pipe: 11, 8, 9, 10 or 5.
+            // Each menu button posts its own window's WinEnum value on the ChangeWindow pipe.
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
-            DataListenerTools.SetData(pipe, Msg.ChangeWindow, 11);
+            DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_CannonMultiple);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
 
@@ -218,7 +218,7 @@ namespace ETHotfix
         {
             var pipe = DataListenerServer.GetService("ChangeWindow");
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
-            DataListenerTools.SetData(pipe, Msg.ChangeWindow, 8);
+            DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_Battery);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
 
@@ -226,10 +226,10 @@ namespace ETHotfix
         {
             var pipe = DataListenerServer.GetService("ChangeWindow");
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
-            DataListenerTools.SetData(pipe, Msg.ChangeWindow, 9);
-            // Besides posting 9, this button also opens the exchange window directly in the center
+            DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_Exchange);
+            // Besides posting its value, this button also opens the exchange window directly in the center
             // layer.
-            UIManager.Inst.ShowWindow((Enum) WinEnum.Win_Exchange, false, UILayer.Center);
+            UIManager.Inst.ShowWindow(WinEnum.Win_Exchange, false, UILayer.Center);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
 
@@ -237,7 +237,7 @@ namespace ETHotfix
         {
             var pipe = DataListenerServer.GetService("ChangeWindow");
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
-            DataListenerTools.SetData(pipe, Msg.ChangeWindow, 10);
+            DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_Pocket);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
 
@@ -248,7 +248,7 @@ namespace ETHotfix
         {
             var pipe = DataListenerServer.GetService("ChangeWindow");
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
-            DataListenerTools.SetData(pipe, Msg.ChangeWindow, 5);
+            DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_Main);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using UnityEngine;
 using BDFramework.UFlux;
+using BDFramework.UI;
 using UnityEngine.UI;
 using ETHotfix;
 using ETModel;
@@ -9,7 +10,7 @@ using static ETHotfix.LoginHelper;
 
 namespace ETHotfix
 {
-    [UIAttribute(2, "Windows/UFlux/Login/Window_Login")]
+    [UIAttribute((int)WinEnum.Win_Login, "Windows/UFlux/Login/Window_Login")]
     public class Window_Login : AWindow
     {
 
@@ -64,13 +65,13 @@ namespace ETHotfix
                 if (!string.IsNullOrEmpty(guid))
                 {
                     LoadTrans.gameObject.SetActive(true);
-                    LoginHelper.CommonLogin(2, guid).Coroutine();
+                    LoginHelper.CommonLogin(LoginType.Tourist, guid).Coroutine();
                 }
                 else
                 {
                     LoadTrans.gameObject.SetActive(true);
                     guid = System.Guid.NewGuid().ToString();
-                    LoginHelper.CommonLogin(2, guid).Coroutine();
+                    LoginHelper.CommonLogin(LoginType.Tourist, guid).Coroutine();
                 }
             });
 
@@ -94,7 +95,7 @@ namespace ETHotfix
                 else
                 {
                     LoadTrans.gameObject.SetActive(true);
-                    LoginHelper.CommonLogin(3, voucher).Coroutine();
+                    LoginHelper.CommonLogin(LoginType.WeChat, voucher).Coroutine();
                 }
 
 
@@ -135,7 +136,7 @@ namespace ETHotfix
                 if (res == 0)//成功
                 {
                     LoadTrans.gameObject.SetActive(true);
-                    LoginHelper.CommonLogin(5, WXRes[1]).Coroutine();
+                    LoginHelper.CommonLogin(LoginType.WechatCode, WXRes[1]).Coroutine();
                 }
                 else
                 {

@@ -14,7 +14,7 @@ namespace ETHotfix
     /// <summary>  
     /// Main GUI  
     /// </summary>  
-    [UIAttribute(5, "Windows/UFlux/Main/Window_Main")]
+    [UIAttribute((int)WinEnum.Win_Main, "Windows/UFlux/Main/Window_Main")]
     public class Window_Main : AWindow
     {
 
@@ -163,10 +163,9 @@ namespace ETHotfix
             // both run for the same message.
             DataListenerTools.AddListener<Actor_AttackMonster>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AttackMonster, (o) =>
             {
-                var resMsg = (Actor_AttackMonster)o;
-                if (o.Error == 0)
+                if (o.Error == ErrorCode.ERR_Success)
                 {
-                    changeProgressBar(resMsg);
+                    changeProgressBar(o);
                     // BossActionPercent is a 0..1 fraction; 0.256 shows as "25.6%" and fills the
                     // bar a quarter of the way.
                     BossActionPercent.text = "当前进度：<color=lime>" + (o.BossActionPercent * 100).ToString("#0.0") + "%</color>";
@@ -263,7 +262,7 @@ namespace ETHotfix
                     // With several monsters in the list, the last one wins for name, level and
                     // reward text.
                     MonsterLevel = monster.Level;
-                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString() ?? "";
+                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString();
                     MonsterNameText.text = monster.Name;
                     GameBossTrans.gameObject.SetActive(monster.IsBoos);
                     // Each boss refresh stops the OnBossLiveTime coroutine of an earlier boss and
@@ -297,7 +296,7 @@ namespace ETHotfix
                 foreach (var monster in monsters)
                 { 
                     MonsterLevel = monster.Level;
-                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString() ?? "";
+                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString();
                     MonsterNameText.text = monster.Name;
                     GameBossTrans.gameObject.SetActive(monster.IsBoos);
                     if (monster.IsBoos)
@@ -321,7 +320,7 @@ namespace ETHotfix
                 {
                     multiple = cannonMM.Level;
                 }
-                GoldRewardText.text = (MonsterLevel* multiple * drillLength).ToString() ?? "";
+                GoldRewardText.text = (MonsterLevel* multiple * drillLength).ToString();
             });
 
 			KuangBaoButton.onClick.AddListener(OnKuangBaoButtonClick);
@@ -344,7 +343,7 @@ namespace ETHotfix
             // 使用道具
             DataListenerTools.AddListener<Actor_UseItem>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.UseItem, (data) =>
             {
-                if (data.Error == 0)
+                if (data.Error == ErrorCode.ERR_Success)
                 {
                     FlyingComponent.Instance.ShowTips(data.Message);
                     // Frenzy forces auto-attack on and starts a 30-second cooldown display.
@@ -378,7 +377,7 @@ namespace ETHotfix
                 HpBarInfoTrans.position = pos + new Vector3(0, 2.5f, 0);
             });
             DataListenerTools.AddListener<Actor_AttackMonster>(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.AttackMonster, (o) => {
-                if (o.Error == 0)
+                if (o.Error == ErrorCode.ERR_Success)
                 {
                     // Drives OnBossLiveTime: when the monster dies the loop ends and the boss
                     // panel hides.
@@ -479,8 +478,8 @@ namespace ETHotfix
 				// Formats seconds as mm:ss. 30 gives "00:30"; 75 would give "01:15".
 				var fen = ReflushTime % (60 * 60) / 60;
 				var miao = ReflushTime % 60;
-                var fenText = fen.ToString() ?? "";
-                var miaoText = miao.ToString() ?? "";
+                var fenText = fen.ToString();
+                var miaoText = miao.ToString();
                 if (fen < 10)
                 {
                     fenText = "0" + fen;

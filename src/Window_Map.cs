@@ -1,4 +1,5 @@
 using BDFramework.UFlux;
+using BDFramework.UI;
 using ETModel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +9,7 @@ namespace ETHotfix
     /// <summary>  
     /// Main GUI  
     /// </summary>  
-    [UIAttribute(7, "Windows/UFlux/Map/Window_Map")]
+    [UIAttribute((int)WinEnum.Win_Map, "Windows/UFlux/Map/Window_Map")]
     public class Window_Map : AWindow
     {
 

@@ -130,10 +130,10 @@ namespace ETHotfix
                             {
                                 Close();
                                 DataListenerTools.AddData(mapDataListenerServer, Msg.ChangeWindow);
-                                // The value 8 is passed through the ChangeWindow listener service;
+                                // The battery window's value is passed through the ChangeWindow listener service;
                                 // windows such as Window_Pocket compare this value against their
                                 // own WinEnum value.
-                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, 8, true);
+                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, (int)WinEnum.Win_Battery, true);
                                 SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
                             }
                             else
@@ -149,7 +149,7 @@ namespace ETHotfix
                                 // The equip request is sent after this window and the battery
                                 // window are closed, and only then does the tutorial move to step
                                 // 7.
-                                var packet = new Actor_BatteryEquip(){BatteryId = (long) 2,IsInBattle = true};
+                                var packet = new Actor_BatteryEquip(){BatteryId = 2,IsInBattle = true};
                                 SessionComponent.Instance.Session.Send(packet);
                                 NoviceComponent.Instance.ShowNoviceStep(7);
                             }
@@ -163,9 +163,9 @@ namespace ETHotfix
                             {
                                 Close();
                                 DataListenerTools.AddData(mapDataListenerServer, Msg.ChangeWindow);
-                                // Works like step 5, but passes 11 through ChangeWindow. This step
+                                // Works like step 5, but passes the cannon multiple window. This step
                                 // does not move the tutorial on by itself.
-                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, 11, true);
+                                DataListenerTools.SetData(mapDataListenerServer, Msg.ChangeWindow, (int)WinEnum.Win_CannonMultiple, true);
                                 SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
                             }
                             else
@@ -181,7 +181,7 @@ namespace ETHotfix
                                 Close();
                                 //修改子弹倍率
                                 var cannonmultipleCM =
-                                    new Actor_CannonMultipleEquip() {CannonMultipleId = (long) 2};
+                                    new Actor_CannonMultipleEquip() {CannonMultipleId = 2};
                                 SessionComponent.Instance.Session.Send(cannonmultipleCM);
                                 NoviceComponent.Instance.ShowNoviceStep(9);
                             }

@@ -52,7 +52,7 @@ namespace ETHotfix
                 {
                     // On success the order id is saved per user, so the result can be queried
                     // after returning from the external payment page.
-                    if (p.Error == 0)
+                    if (p.Error == ErrorCode.ERR_Success)
                     {
                         //请求支付
                         try
@@ -130,7 +130,7 @@ namespace ETHotfix
 
         private void OnQueryChargeOrder(Actor_QueryChargeOrder obj)
         {
-            if (obj.Error == 0)
+            if (obj.Error == ErrorCode.ERR_Success)
             {
                 if (obj.Result)
                 {

@@ -101,7 +101,7 @@ namespace ETHotfix
         {
             // The payload must be a boxed int, or the cast throws.
             var index = (int) o;
-            if (index != (int) (WinEnum.Win_Pocket))
+            if (index != (int) WinEnum.Win_Pocket)
             {
                 if (IsOpen)
                 {

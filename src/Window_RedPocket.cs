@@ -140,7 +140,7 @@ namespace ETHotfix
                 {
                     // Only successful attacks refresh the bars; ShowUIData uses the cached
                     // progress, not this message.
-                    if (o.Error == 0)
+                    if (o.Error == ErrorCode.ERR_Success)
                     {
                         this.ShowUIData();
                     }

@@ -169,7 +169,7 @@ namespace MeldaVex.UI
 								item.transform.Find(_i + "/ItemImage").GetComponent<Image>().SetNativeSize();
 							}
 						});
-						item.transform.Find($"{_i}/Image/Text").GetComponent<Text>().text = l[1].ToString() ?? "";
+						item.transform.Find($"{_i}/Image/Text").GetComponent<Text>().text = l[1].ToString();
 						s++;
 					}	
 				}
@@ -183,11 +183,11 @@ namespace MeldaVex.UI
 				item.transform.Find("BtnGet").gameObject.SetActive(ChargeComponent.Instance.UserChargeDetails.DayBuyChargeGoods.Contains(data.Id));
 				if (ChargeComponent.Instance.UserChargeDetails.DayBuyChargeGoods.Contains(data.Id))
 				{
-					item.transform.Find("Amount/Text").GetComponent<Text>().text = 0.ToString();
+					item.transform.Find("Amount/Text").GetComponent<Text>().text = "0";
 				}
 				else
 				{
-					item.transform.Find("Amount/Text").GetComponent<Text>().text = 1.ToString();
+					item.transform.Find("Amount/Text").GetComponent<Text>().text = "1";
 				}
 			}
 			else
@@ -196,11 +196,11 @@ namespace MeldaVex.UI
 				item.transform.Find("BtnGet").gameObject.SetActive(ChargeComponent.Instance.UserChargeDetails.WeekBuyChargeGoods.Contains(data.Id));
 				if (ChargeComponent.Instance.UserChargeDetails.WeekBuyChargeGoods.Contains(data.Id))
 				{
-					item.transform.Find("Amount/Text").GetComponent<Text>().text = 0.ToString();
+					item.transform.Find("Amount/Text").GetComponent<Text>().text = "0";
 				}
 				else
 				{
-					item.transform.Find("Amount/Text").GetComponent<Text>().text = 1.ToString();
+					item.transform.Find("Amount/Text").GetComponent<Text>().text = "1";
 				}
 			}
 			// Items are reused by the list, so old listeners are cleared before binding this pack.
