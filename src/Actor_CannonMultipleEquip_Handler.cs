@@ -23,8 +23,8 @@ namespace ETHotfix
             }
             Game.EventSystem.Run("CannonMultipleEquip", (int)message.CannonMultipleId, true);
             // The heroes take the new weapon; BatteryComponent looks the cannon up by its prefab.
-            DataListenerTools.AddData(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChageWeapon);
-            DataListenerTools.SetData(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChageWeapon, cannon.PrefabPath, true);
+            DataListenerTools.AddData(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChangeWeapon);
+            DataListenerTools.SetData(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChangeWeapon, cannon.PrefabPath, true);
             DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange);
             DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange, message, true);
             await ETTask.CompletedTask;

@@ -16,8 +16,8 @@ namespace ETHotfix
             // receives ReliefGold.
             UIManager.Inst.ShowWindow(WinEnum.Win_Relief, true, UILayer.Top);
 
-            UIMessageData cancelMessage = new UIMessageData(WinMsg.ReliefGold, message);
-            UIManager.Inst.SendMessage(WinEnum.Win_Relief, cancelMessage);
+            UIMessageData reliefMessage = new UIMessageData(WinMsg.ReliefGold, message);
+            UIManager.Inst.SendMessage(WinEnum.Win_Relief, reliefMessage);
 
 
             // Sets AutoAttackChange to false on the custom listener server, which turns

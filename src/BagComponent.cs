@@ -39,8 +39,8 @@ namespace ETHotfix
         //请求背包信息
         public void GetBagInfos()
         {
-            Actor_BagInfo actor_ = new Actor_BagInfo();
-            SessionComponent.Instance.Session.Send(actor_);
+            Actor_BagInfo request = new Actor_BagInfo();
+            SessionComponent.Instance.Session.Send(request);
         }
         //通过id获取道具信息
         public ItemInfo GetItemInfoByItemId(int id)
@@ -90,17 +90,17 @@ namespace ETHotfix
             {
                 ItemInfos = new RepeatedField<ItemInfo>();
             }
-            bool b = false;
+            bool found = false;
             foreach (var i in ItemInfos)
             {
                 if (i.ItemId == itemId)
                 {
                     i.Num += num;
-                    b = true;
+                    found = true;
                     break;
                 }
             }
-            if (!b)
+            if (!found)
             {
                 ItemInfos.Add(new ItemInfo
                 {

@@ -34,7 +34,7 @@ namespace ETHotfix
         private readonly Dictionary<long, BatterySeat> idBatterys = new Dictionary<long, BatterySeat>();
 
         /// <summary>
-        /// Maps each placed hero to the seat index it occupies; getPostion reads these values to
+        /// Maps each placed hero to the seat index it occupies; GetFreeSeat reads these values to
         /// find a free seat.
         /// </summary>
         private readonly Dictionary<HeroET, int> heroETs=new Dictionary<HeroET, int>();
@@ -70,7 +70,7 @@ namespace ETHotfix
                      }
                  }
              });
-            DataListenerTools.AddListener(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChageWeapon, (path) =>
+            DataListenerTools.AddListener(DataListenerComponent.Instance.ProtoDataListenerServer, Msg.HeroChangeWeapon, (path) =>
             {
                 // CurrentWeapon and the cannon info change only when the prefab loads. A failed
                 // load leaves the old weapon in place.
@@ -176,7 +176,7 @@ namespace ETHotfix
 
                 if (battery.IsInBattle && battery.IsUnLock)
                 {
-                    int seat = idBatterys.ContainsKey(i) ? i : getPostion();
+                    int seat = idBatterys.ContainsKey(i) ? i : GetFreeSeat();
                     var prefabBattery = Resources.Load<GameObject>("Heros/" + battery.PrefabPath);
                     var heroET = ComponentFactory.CreateWithId<HeroET, Transform>(battery.BatteryId, GameObject.transform);
                     heroET.GameObject.transform.position = idBatterys[seat].RoleTransf.position;
@@ -206,8 +206,8 @@ namespace ETHotfix
                         if (UITool.IsClickUI())
                             return;
                         UIManager.Inst.ShowWindow(WinEnum.Win_HeroInfos, true, UILayer.Center);
-                        UIMessageData mdBagInfos = new UIMessageData(WinMsg.ShowHeroInfos, battery);
-                        UIManager.Inst.SendMessage(WinEnum.Win_HeroInfos, mdBagInfos);
+                        UIMessageData mdHeroInfos = new UIMessageData(WinMsg.ShowHeroInfos, battery);
+                        UIManager.Inst.SendMessage(WinEnum.Win_HeroInfos, mdHeroInfos);
                     };
                 }
             }
@@ -220,7 +220,7 @@ namespace ETHotfix
                 return;
             }
             // Gets the lowest free seat. When all are taken it returns 0.
-            int index = getPostion();
+            int index = GetFreeSeat();
             if (battery.IsInBattle && battery.IsUnLock)
             {
                 var heroET = ComponentFactory.CreateWithId<HeroET, Transform>(battery.BatteryId, GameObject.transform);
@@ -251,18 +251,18 @@ namespace ETHotfix
         /// Returns the lowest index 0 to 4 not used in heroETs. Example: with seats 0 and 2 taken
         /// it returns 1.
         /// </summary>
-        private int getPostion()
+        private int GetFreeSeat()
         {
-            int b = 0;
+            int seat = 0;
             for (int i = 0; i < heroIndexs.Count; i++)
             {
                 if (!heroETs.Values.Contains(i))
                 {
-                    b = i;
+                    seat = i;
                     break;
                 }
             }
-            return b;
+            return seat;
         }
 
         public void UnInBattle(BatteryInfo battery)
@@ -331,8 +331,8 @@ namespace ETHotfix
         }
         public void SendUnLock(int batteryId, bool isUnLock)
         {
-            Actor_BatteryUnLock actor_BatteryUn = new Actor_BatteryUnLock() { BatteryId = batteryId, IsUnLock = isUnLock };
-            SessionComponent.Instance.Session.Send(actor_BatteryUn);
+            Actor_BatteryUnLock request = new Actor_BatteryUnLock() { BatteryId = batteryId, IsUnLock = isUnLock };
+            SessionComponent.Instance.Session.Send(request);
         }
 	}
 
@@ -342,9 +342,9 @@ namespace ETHotfix
     [Event("BatteryInBattle")]
     public class BatteryEquipEvent_NotifyWatcher : AEvent<int,bool>
     {
-        public override void Run(int batterId,bool isInBattle)
+        public override void Run(int batteryId,bool isInBattle)
         {
-            Game.Scene.GetComponent<BatteryComponent>().EquipBattery(batterId, isInBattle);
+            Game.Scene.GetComponent<BatteryComponent>().EquipBattery(batteryId, isInBattle);
         }
     }
 

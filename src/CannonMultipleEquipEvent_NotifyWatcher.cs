@@ -8,9 +8,9 @@ namespace ETHotfix
 	[Event("CannonMultipleEquip")]
 	public class CannonMultipleEquipEvent_NotifyWatcher : AEvent<int,bool>
 	{
-		public override void Run(int batteryId, bool isUnLock)
+		public override void Run(int cannonMultipleId, bool isEquip)
 		{
-			Game.Scene.GetComponent<CannonMultipleComponent>().Equip(batteryId,isUnLock);
+			Game.Scene.GetComponent<CannonMultipleComponent>().Equip(cannonMultipleId,isEquip);
 		}
 	}
 }

@@ -83,14 +83,14 @@ namespace ETHotfix
 			}
 
 			float TimeX = 1f;
-			float TimeY = 3f + RandKey;
+			float posY = 3f + RandKey;
 
 			float startPos = transform.position.y;
 			Sequence seq = DOTween.Sequence();
 			seq.Append(transform.DOMoveX(posX, TimeX).SetEase(Ease.Linear));
-			// Y climbs to TimeY (3 + RandKey) for half a second, then falls back to its start
+			// Y climbs to posY (3 + RandKey) for half a second, then falls back to its start
 			// height, forming a one-second arc.
-			seq.Insert(0, transform.DOMoveY(TimeY, TimeX / 2).SetEase(Ease.OutCirc));
+			seq.Insert(0, transform.DOMoveY(posY, TimeX / 2).SetEase(Ease.OutCirc));
 			seq.Insert(TimeX / 2, transform.DOMoveY(startPos, TimeX / 2).SetEase(Ease.InCirc));
 		}
 		

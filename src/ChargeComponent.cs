@@ -61,16 +61,16 @@ namespace ETHotfix
 				OrderAddress = resp.OrderAddress;
 
 				VipDataList = new List<VipData>();
-				foreach (var VipData in resp.VipInfo)
+				foreach (var vipData in resp.VipInfo)
 				{
-					VipDataList.Add(VipData);
+					VipDataList.Add(vipData);
 				}
 				
 				// Monsters is appended to rather than replaced, so a repeated config message adds
 				// duplicate entries.
-				foreach (var MonsterConfigData in resp.MonsterInfos)
+				foreach (var monsterConfigData in resp.MonsterInfos)
 				{
-					Monsters.Add(MonsterConfigData);
+					Monsters.Add(monsterConfigData);
 				}
 
 				// The product request goes out before the flag is set, using the addresses just
@@ -148,12 +148,12 @@ namespace ETHotfix
 		
 		public int GetRoleTotalCharge()
 		{
-			int totoalCharge = 0;
+			int totalCharge = 0;
 			if(UserChargeDetails != null)
 			{
-				totoalCharge = UserChargeDetails.TotalCharge;
+				totalCharge = UserChargeDetails.TotalCharge;
 			}
-			return totoalCharge;
+			return totalCharge;
 		}
 		
 		public void GetUserChargeDetails()
@@ -170,12 +170,12 @@ namespace ETHotfix
 				return config;
 			}
 
-			foreach (var Charge in GameChargeModel.data)
+			foreach (var charge in GameChargeModel.data)
 			{
 				// Products are grouped only by a tag inside their name.
-				if (Charge.name.Contains("[商城]"))
+				if (charge.name.Contains("[商城]"))
 				{
-					config.Add(Charge);
+					config.Add(charge);
 				}
 			}
 
@@ -190,11 +190,11 @@ namespace ETHotfix
 				return config;
 			}
 
-			foreach (var Charge in GameChargeModel.data)
+			foreach (var charge in GameChargeModel.data)
 			{
-				if (Charge.name.Contains("[日礼包]"))
+				if (charge.name.Contains("[日礼包]"))
 				{
-					config.Add(Charge);
+					config.Add(charge);
 				}
 			}
 
@@ -209,11 +209,11 @@ namespace ETHotfix
 				return config;
 			}
 
-			foreach (var Charge in GameChargeModel.data)
+			foreach (var charge in GameChargeModel.data)
 			{
-				if (Charge.name.Contains("[周礼包]"))
+				if (charge.name.Contains("[周礼包]"))
 				{
-					config.Add(Charge);
+					config.Add(charge);
 				}
 			}
 

@@ -79,8 +79,8 @@ namespace ETHotfix {
 			
 			leanCoinObjPool = GameObject.AddComponent<LeanGameObjectPool>();
 			leanCoinObjPool.enabled = false;
-			string singleBulletName = "Items/gold";
-			leanCoinObjPool.Prefab = BDFramework.ResourceMgr.BResources.Load<GameObject>(singleBulletName);
+			string coinName = "Items/gold";
+			leanCoinObjPool.Prefab = BDFramework.ResourceMgr.BResources.Load<GameObject>(coinName);
 			leanCoinObjPool.Notification = LeanGameObjectPool.NotificationType.IPoolable;
 			leanCoinObjPool.Preload = 20;
 			leanCoinObjPool.Capacity = 30;

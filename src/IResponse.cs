@@ -29,12 +29,12 @@ namespace ETHotfix
     
     
     /// <summary>
-    /// Each value equals its own constant name, spelling included.
+    /// Each value equals its own constant name.
     /// </summary>
     public static class KCPNetWorkState
     {
-        public const string BebeingConnect = "BebeingConnect";
-        public const string Disconnectl = "Disconnectl";
+        public const string Connecting = "Connecting";
+        public const string Disconnect = "Disconnect";
         public const string Connect = "Connect";
     }
 
@@ -70,7 +70,7 @@ namespace ETHotfix
         EquipCannonMultiple,
         UnLockBattery,
         EquipBattery,
-        HeroChageWeapon,
+        HeroChangeWeapon,
         AutoAttackChange,
         UseItem,
         BatteryOrCannonChange,

@@ -5,12 +5,12 @@ using UnityEngine;
 namespace ETHotfix
 {
     [ObjectSystem]
-    public class KCPDisconnectDisposeAwakeSystem : AwakeSystem<KCPLocalizationDispose>
+    public class KCPDisconnectDisposeAwakeSystem : AwakeSystem<KCPDisconnectDispose>
     {
         /// <summary>
         /// These awake systems only forward to the component's own Awake.
         /// </summary>
-        public override void Awake(KCPLocalizationDispose self)
+        public override void Awake(KCPDisconnectDispose self)
         {
             self.Awake();
         }
@@ -39,7 +39,7 @@ namespace ETHotfix
             // AddComponent runs each child's awake system immediately, so both children exist
             // before self.Awake runs.
             self.AddComponent<KCPStateManage>();//先添加状态-顺序问题
-            self.AddComponent<KCPLocalizationDispose>();
+            self.AddComponent<KCPDisconnectDispose>();
             self.Awake();
         }
     }

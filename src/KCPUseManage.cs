@@ -14,12 +14,12 @@ namespace ETHotfix
         {
             Session session = Entity as Session;
             KCPStateManage state = GetComponent<KCPStateManage>();
-            KCPLocalizationDispose localizationDispose = GetComponent<KCPLocalizationDispose>();
-            state.State = session.IsDisposed ? KCPNetWorkState.Disconnectl : KCPNetWorkState.Connect;
+            KCPDisconnectDispose disconnectDispose = GetComponent<KCPDisconnectDispose>();
+            state.State = session.IsDisposed ? KCPNetWorkState.Disconnect : KCPNetWorkState.Connect;
             session.session.Disposed += s =>
             {
-                state.State = KCPNetWorkState.Disconnectl;
-                localizationDispose.OnDisconnect(session);
+                state.State = KCPNetWorkState.Disconnect;
+                disconnectDispose.OnDisconnect(session);
             };
         }
     }
@@ -33,7 +33,7 @@ namespace ETHotfix
 
         public void Awake()
         {
-            State = KCPNetWorkState.BebeingConnect;
+            State = KCPNetWorkState.Connecting;
         }
     }
 
@@ -41,7 +41,7 @@ namespace ETHotfix
     /// 掉线处理: shows the offline popout when the session in use is disposed; a session that a
     /// new log in has replaced goes quietly.
     /// </summary>
-    public class KCPLocalizationDispose : Component
+    public class KCPDisconnectDispose : Component
     {
         public void Awake()
         {

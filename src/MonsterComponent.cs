@@ -46,7 +46,7 @@ namespace ETHotfix
             #region 自动刷新怪物监听
 
             DataListenerTools.AddListener(DataListenerServer.Create("AutoRefreshMonster"), Msg.AutoRefreshMonster, (o)=> {
-                // A refresh replaces all current monsters. isAutoRefresh false means no coins and
+                // A refresh replaces all current monsters. isDead false means no coins and
                 // an immediate destroy without a new-monster request.
                 foreach (var monster in new List<MonsterET>(this.idMonsters.Values))
                 {
@@ -58,11 +58,11 @@ namespace ETHotfix
                 {
                     GameObject obj = BResources.Load<GameObject>(item.PrefabName);
                     Debug.Log("生成资源。。。。:" + obj);
-                    GameObject buffInfo = UnityEngine.Object.Instantiate<GameObject>(obj);
+                    GameObject monsterObj = UnityEngine.Object.Instantiate<GameObject>(obj);
                     // The entity id comes from the server's MonsterId. Add keys idMonsters by the
                     // same id, so a duplicate id throws.
-                    MonsterET buffInfo2 = ComponentFactory.CreateWithId<MonsterET, GameObject>(item.MonsterId, buffInfo);
-                    this.Add(buffInfo2, item);
+                    MonsterET monster = ComponentFactory.CreateWithId<MonsterET, GameObject>(item.MonsterId, monsterObj);
+                    this.Add(monster, item);
                 }
             }, -1);
 
@@ -78,14 +78,14 @@ namespace ETHotfix
                         IEnumeratorTool.StartCoroutine(OnMonsterDead(monster, false, IsAutoAttack));
                     }
                 
-                    Google.Protobuf.Collections.RepeatedField<Monster> buffInfos = o as Google.Protobuf.Collections.RepeatedField<Monster>;
+                    Google.Protobuf.Collections.RepeatedField<Monster> data = o as Google.Protobuf.Collections.RepeatedField<Monster>;
                 
-                    foreach (Monster buffInfo in buffInfos)
+                    foreach (Monster item in data)
                     {
-                        var gac = UnityEngine.Object.Instantiate<GameObject>(BResources.Load<GameObject>(buffInfo.PrefabName));
+                        var monsterObj = UnityEngine.Object.Instantiate<GameObject>(BResources.Load<GameObject>(item.PrefabName));
                 
-                        MonsterET monster = ComponentFactory.CreateWithId<MonsterET, GameObject>(buffInfo.MonsterId, gac);
-                        this.Add(monster, buffInfo);
+                        MonsterET monster = ComponentFactory.CreateWithId<MonsterET, GameObject>(item.MonsterId, monsterObj);
+                        this.Add(monster, item);
                     }
                 }, -1);
 
@@ -196,7 +196,7 @@ namespace ETHotfix
         /// 怪物死亡
         /// </summary>
         /// <returns></returns>
-        private IEnumerator OnMonsterDead(MonsterET monster, bool isAutoRefresh = true, bool isautoattack = false)
+        private IEnumerator OnMonsterDead(MonsterET monster, bool isDead = true, bool isAutoAttack = false)
         {
             // The click handler is cleared and the id removed first, so later clicks and attack
             // responses no longer reach this monster.
@@ -204,7 +204,7 @@ namespace ETHotfix
             idMonsters.Remove(monster.MonsterId);
 
             //抛出金币
-            if (isAutoRefresh)
+            if (isDead)
             {
                 // coins = level / 5 + 1, clamped to 2..15. Level 3 gives 1, raised to 2. Level 30
                 // gives 7. Level 100 gives 21, capped to 15.
@@ -221,7 +221,7 @@ namespace ETHotfix
                 FlyingComponent.Instance.ShowCoins(monster.MonsterObj.transform.position, coins);
             }
 
-            monster.PlayDeadAnim(isAutoRefresh, isautoattack);
+            monster.PlayDeadAnim(isDead, isAutoAttack);
             yield return null;
         }
         public override void Dispose()
@@ -240,7 +240,7 @@ namespace ETHotfix
             Instance = null;
         }
 
-        public void Add(MonsterET monster, Monster buffInfo)
+        public void Add(MonsterET monster, Monster monsterInfo)
         {
             // The entity's own object is placed under this component at (0, 1.3, 0). The model is
             // reset to the origin and scaled to 0.8.
@@ -249,10 +249,10 @@ namespace ETHotfix
             monster.MonsterObj.transform.localPosition = Vector3.zero;       
             monster.MonsterObj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);       
             monster.MonsterObj.SetActive(true);
-            monster.MonsterId = buffInfo.MonsterId;
-            monster.MonsterLevel = buffInfo.Level;
+            monster.MonsterId = monsterInfo.MonsterId;
+            monster.MonsterLevel = monsterInfo.Level;
             // Add throws if a monster with this id is already tracked.
-            this.idMonsters.Add(buffInfo.MonsterId, monster);
+            this.idMonsters.Add(monsterInfo.MonsterId, monster);
             
             // The key is added before SetData, and the new model is published so the UI can
             // refresh.

@@ -132,7 +132,7 @@ namespace ETHotfix
 
 
         #region 播放死亡动画
-        public void PlayDeadAnim(bool isDead = true, bool isautoattack = false)
+        public void PlayDeadAnim(bool isDead = true, bool isAutoAttack = false)
         {
             if (isDead)
             {
@@ -158,7 +158,7 @@ namespace ETHotfix
                 }
 
                 //停止自动攻击
-                if (isautoattack)
+                if (isAutoAttack)
                 {
                     DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.AutoAttackChange);
                     DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.AutoAttackChange, false);
@@ -169,7 +169,7 @@ namespace ETHotfix
                 {
                     UnityEngine.Object.DestroyImmediate(this.MonsterObj);
                     SessionComponent.Instance.Session.Send(new Actor_NewMonster());
-                    if (isautoattack)
+                    if (isAutoAttack)
                     {
                         DataListenerTools.AddData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.AutoAttackChange);
                         DataListenerTools.SetData(DataListenerComponent.Instance.CustomDataListenerServer, Msg.AutoAttackChange, true);

@@ -100,9 +100,9 @@ namespace ETHotfix
             // The pool is disabled while it is configured and enabled only at the end, so
             // preloading uses the final prefab and settings.
             progressPool.enabled = false;
-            var ClubResetPath = "Map/ProgressBar/ProgressBar";
+            var progressBarPath = "Map/ProgressBar/ProgressBar";
 
-            progressPool.Prefab = BResources.Load<GameObject>(ClubResetPath);
+            progressPool.Prefab = BResources.Load<GameObject>(progressBarPath);
             progressPool.Notification = LeanGameObjectPool.NotificationType.IPoolable;
             // Five bars are created up front; the pool holds at most 30, and with Recycle on,
             // spawning past that reuses the oldest active bar.

@@ -126,12 +126,12 @@ namespace ETHotfix
             }
 
             var harm = progress.UserHarm;
-            var codition = progress.RedPocketConfig[index].RedPocketCodition;
+            var condition = progress.RedPocketConfig[index].RedPocketCodition;
             // This is a ceiling division: with 100 damage remaining and 30 per shot, 100/30 gives
             // 3 with 10 left over, so 4 shots are needed. A zero product of count and level would
             // divide by zero.
-            var needCount = (codition - harm) / (count * harmInfo.Level);
-            if (codition - harm - needCount * (count * harmInfo.Level) > 0)
+            var needCount = (condition - harm) / (count * harmInfo.Level);
+            if (condition - harm - needCount * (count * harmInfo.Level) > 0)
             {
                 needCount +=  1;
             }
@@ -154,11 +154,11 @@ namespace ETHotfix
             var harmInfo = MapHelper.GetEquipedCannonMultipleInfo() ?? new CannonMultipleInfo { Level = 10 };
 
             var harm = progress.UserHarm;
-            var codition = progress.RedPocketConfig[index].RedPocketCodition;
+            var condition = progress.RedPocketConfig[index].RedPocketCodition;
             // Same ceiling division as above, but without the clamp, so a tier already passed
             // yields a negative count.
-            var needCount = (codition - harm) / (count * harmInfo.Level);
-            if (codition - harm - needCount * (count * harmInfo.Level) > 0)
+            var needCount = (condition - harm) / (count * harmInfo.Level);
+            if (condition - harm - needCount * (count * harmInfo.Level) > 0)
             {
                 needCount +=  1;
             }

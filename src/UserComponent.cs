@@ -37,8 +37,8 @@ namespace ETHotfix
             DataListenerTools.AddListener(DataListenerServer.Create("UpdateRedDiamond"),
                 Msg.UpdateRedDiamond, (o) =>
                 {
-                    var updateGold = o as Actor_UpdateUserRedDiamond;
-                    User.RedDiamond = updateGold.AllRedDiamond;
+                    var updateRedDiamond = o as Actor_UpdateUserRedDiamond;
+                    User.RedDiamond = updateRedDiamond.AllRedDiamond;
                 });
         }
     }

@@ -289,17 +289,17 @@ namespace ETHotfix
                         item1.transform.Find("CanExchange").gameObject.SetActive(false);
                     }
 
-                    Button pp = item1.transform.Find("PayButton").GetComponent<Button>();
+                    Button payButton = item1.transform.Find("PayButton").GetComponent<Button>();
                     
                     // Rows are recycled by the list view, so old click handlers must be removed
                     // first. Without this, a single click would open popups for earlier offers
                     // too.
-                    pp.onClick.RemoveAllListeners();
+                    payButton.onClick.RemoveAllListeners();
                     
                     // The offer is captured in a local so the click handler keeps this row's offer
                     // rather than reading the list later.
                     ExchangeInfo iteminfo = goldItemInfos[idx];
-                        pp.onClick.AddListener(() =>
+                        payButton.onClick.AddListener(() =>
                     {
                         // The popup is shown before the message is sent, so that it exists to
                         // receive the offer.
@@ -384,12 +384,12 @@ namespace ETHotfix
                         item1.transform.Find("CanExchange").gameObject.SetActive(false);
                     }
 
-                    Button pp = item1.transform.Find("PayButton").GetComponent<Button>();
+                    Button payButton = item1.transform.Find("PayButton").GetComponent<Button>();
 
-                    pp.onClick.RemoveAllListeners();
+                    payButton.onClick.RemoveAllListeners();
 
                     ExchangeInfo iteminfo = propItemInfos[idx];
-                    pp.onClick.AddListener(() =>
+                    payButton.onClick.AddListener(() =>
                     {
                         UIManager.Inst.ShowWindow(WinEnum.Win_Popout, true, UILayer.Top);
                         UIMessageData data = new UIMessageData(WinMsg.ExchangeMessage, iteminfo);

@@ -490,11 +490,11 @@ namespace ETHotfix
             }
         }
 
-        private void OnMenuChange(bool arg0)
+        private void OnMenuChange(bool isOn)
         {
             // Toggles in a group fire both off and on. Only the "on" event refreshes, so there is
             // one request per switch.
-            if (!arg0)
+            if (!isOn)
                 return;
             DailyInfo.gameObject.SetActive(BtnDaily.isOn);
             OnlineInfo.gameObject.SetActive(BtnOnline.isOn);

@@ -254,7 +254,7 @@ namespace ETHotfix
             });
             this.btnRank.onClick.AddListener(this.OnRankBtnClick);
             this.btnSetting.onClick.AddListener(this.OnSettingBtnClick);
-            this.btnRedPocket.onClick.AddListener(this.OnRedDiamondClick);
+            this.btnRedPocket.onClick.AddListener(this.OnRedPocketClick);
             this.btnShangCheng.onClick.AddListener(this.onShangChengClick);
             #endregion
 
@@ -315,14 +315,14 @@ namespace ETHotfix
                 {
                     VipTrans.Find("VipIcon").gameObject.SetActive(true);
                     VipTrans.Find("VipTxt").GetComponent<Text>().text = "VIP " + level.ToString();
-                    BResources.AsyncLoad<GameObject>("Prefabs/VIP/V" + level.ToString(), path =>
+                    BResources.AsyncLoad<GameObject>("Prefabs/VIP/V" + level.ToString(), spr =>
                     {
 
                         // If the prefab fails to load, the icon keeps whatever sprite it already
                         // had.
-                        if (path != null)
+                        if (spr != null)
                         {
-                            VipTrans.Find("VipIcon").GetComponent<Image>().sprite = path.GetComponent<SpriteRenderer>().sprite;
+                            VipTrans.Find("VipIcon").GetComponent<Image>().sprite = spr.GetComponent<SpriteRenderer>().sprite;
                             // Native size is set so each level's icon keeps its own pixel
                             // dimensions.
                             VipTrans.Find("VipIcon").GetComponent<Image>().SetNativeSize();
@@ -424,7 +424,7 @@ namespace ETHotfix
         /// <summary>
         /// 进入红包界面点击
         /// </summary>
-        private void OnRedDiamondClick()
+        private void OnRedPocketClick()
         {
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
             UIManager.Inst.ShowWindow(WinEnum.Win_RedPocket, true);

@@ -250,19 +250,19 @@ namespace ETHotfix
                 // back to 10 with no equipped cannon. Level 3, cannon level 5, 2 in battle gives
                 // 30.
                 var monsters = o as RepeatedField<Monster>;
-                var drillLength = MapHelper.GetInBattleCount();
+                var inBattleCount = MapHelper.GetInBattleCount();
                 long multiple = 10;
-                var cannonMM = MapHelper.GetEquipedCannonMultipleInfo();
-                if(cannonMM!=null)
+                var cannonMultipleInfo = MapHelper.GetEquipedCannonMultipleInfo();
+                if(cannonMultipleInfo!=null)
                 {
-                    multiple = cannonMM.Level;
+                    multiple = cannonMultipleInfo.Level;
                 }
                 foreach (var monster in monsters)
                 {
                     // With several monsters in the list, the last one wins for name, level and
                     // reward text.
                     MonsterLevel = monster.Level;
-                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString();
+                    GoldRewardText.text = (monster.Level * multiple * inBattleCount).ToString();
                     MonsterNameText.text = monster.Name;
                     GameBossTrans.gameObject.SetActive(monster.IsBoos);
                     // Each boss refresh stops the OnBossLiveTime coroutine of an earlier boss and
@@ -285,18 +285,18 @@ namespace ETHotfix
             {
                 var monsters = o as RepeatedField<Monster>;
                 
-                var drillLength = MapHelper.GetInBattleCount();
+                var inBattleCount = MapHelper.GetInBattleCount();
                 long multiple = 10;
-                var cannonMM = MapHelper.GetEquipedCannonMultipleInfo();
-                if (cannonMM != null)
+                var cannonMultipleInfo = MapHelper.GetEquipedCannonMultipleInfo();
+                if (cannonMultipleInfo != null)
                 {
-                    multiple = cannonMM.Level;
+                    multiple = cannonMultipleInfo.Level;
                 }
                 
                 foreach (var monster in monsters)
                 { 
                     MonsterLevel = monster.Level;
-                    GoldRewardText.text = (monster.Level * multiple * drillLength).ToString();
+                    GoldRewardText.text = (monster.Level * multiple * inBattleCount).ToString();
                     MonsterNameText.text = monster.Name;
                     GameBossTrans.gameObject.SetActive(monster.IsBoos);
                     if (monster.IsBoos)
@@ -313,14 +313,14 @@ namespace ETHotfix
             // from the last refresh.
             DataListenerTools.AddListener(DataListenerComponent.Instance.CustomDataListenerServer, Msg.BatteryOrCannonChange, (o) =>
             {
-                var drillLength = MapHelper.GetInBattleCount();
+                var inBattleCount = MapHelper.GetInBattleCount();
                 long multiple = 10;
-                var cannonMM = MapHelper.GetEquipedCannonMultipleInfo();
-                if (cannonMM != null)
+                var cannonMultipleInfo = MapHelper.GetEquipedCannonMultipleInfo();
+                if (cannonMultipleInfo != null)
                 {
-                    multiple = cannonMM.Level;
+                    multiple = cannonMultipleInfo.Level;
                 }
-                GoldRewardText.text = (MonsterLevel* multiple * drillLength).ToString();
+                GoldRewardText.text = (MonsterLevel* multiple * inBattleCount).ToString();
             });
 
 			KuangBaoButton.onClick.AddListener(OnKuangBaoButtonClick);

@@ -13,9 +13,9 @@ namespace ETHotfix
     {
         [TransformPath("Head/btnClose")] private Button CloseBtn;
 
-        [TransformPath("Body/ProductName")] private Text ProduceTitle;
-        [TransformPath("Body/RMB")] private Text ProducePrice;
-        [TransformPath("Body/ProductGood")] private Text ProduceInfo;
+        [TransformPath("Body/ProductName")] private Text ProductTitle;
+        [TransformPath("Body/RMB")] private Text ProductPrice;
+        [TransformPath("Body/ProductGood")] private Text ProductInfo;
 
         /// <summary>
         /// These toggles are assumed to form a group. The buy handler checks them in order and the
@@ -257,9 +257,9 @@ namespace ETHotfix
             Data = data.GetData<ChargeModel.Charge>();
             if (Data != null)
             {
-                ProduceTitle.text = Data.name;
-                ProducePrice.text = Data.price + "元";
-                ProduceInfo.text = Data.gold > 0 ? ("商品详情：" + Data.gold + "金币") : "";
+                ProductTitle.text = Data.name;
+                ProductPrice.text = Data.price + "元";
+                ProductInfo.text = Data.gold > 0 ? ("商品详情：" + Data.gold + "金币") : "";
                 AlipayH5Toggle.isOn = true;
             }
         }
@@ -280,9 +280,9 @@ namespace ETHotfix
             Data = ChargeComponent.Instance.GetChargeByGoodId(int.Parse(splitDatas[0]));
             if (Data != null)
             {
-                ProduceTitle.text = Data.name;
-                ProducePrice.text = splitDatas[1] + "元";
-                ProduceInfo.text = Data.gold > 0 ? ("商品详情：" + Data.gold + "金币") : "";
+                ProductTitle.text = Data.name;
+                ProductPrice.text = splitDatas[1] + "元";
+                ProductInfo.text = Data.gold > 0 ? ("商品详情：" + Data.gold + "金币") : "";
                 AlipayH5Toggle.isOn = true;
             }
         }

@@ -12,7 +12,7 @@ namespace ETHotfix
     /// Pop-up showing progress toward three red-envelope reward tiers; tier buttons Btn1..Btn3 map
     /// to config index 0..2 and to the request value 1..3.
     /// </summary>
-    [UI((int)WinEnum.Win_Redpocket, "Windows/UFlux/RedPocket/Window_RedPocket")]
+    [UI((int)WinEnum.Win_RedPocket, "Windows/UFlux/RedPocket/Window_RedPocket")]
     public class Window_RedPocket : AWindow
     {
         /// <summary>

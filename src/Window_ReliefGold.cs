@@ -9,7 +9,7 @@ namespace ETHotfix
     /// <summary>
     /// 救济金窗口  
     /// </summary>
-    [UI((int)WinEnum.Win_StateRescueGold, "Windows/UFlux/ReliefGold/Window_ReliefGold")]
+    [UI((int)WinEnum.Win_Relief, "Windows/UFlux/ReliefGold/Window_ReliefGold")]
     public class Window_ReliefGold : AWindow
     {
         [TransformPath("BtnClose")]
@@ -41,8 +41,8 @@ namespace ETHotfix
         /// Handles the relief gold UI message; closes the window when the message or its payload is
         /// missing instead of showing empty values.
         /// </summary>
-        [UIMessage((int)WinMsg.RelifeGoldMassage)]
-        private void OffLineMessage(UIMessageData msg)
+        [UIMessage((int)WinMsg.ReliefGold)]
+        private void OnReliefGoldMessage(UIMessageData msg)
         {
             if (msg == null)
             {

@@ -160,16 +160,16 @@ namespace MeldaVex.UI
 						item.transform.Find(s.ToString()).gameObject.SetActive(true);
 						// Copies the slot number so the async load callback uses this slot rather
 						// than the value of s once the loop moves on.
-						int _i = s;
+						int slot = s;
 						BResources.AsyncLoad<GameObject>("Prefabs/Items/" + l[0].ToString(), (spr) =>
 						{
 							if (spr != null)
 							{
-								item.transform.Find(_i + "/ItemImage").GetComponent<Image>().sprite = spr.GetComponent<SpriteRenderer>().sprite;
-								item.transform.Find(_i + "/ItemImage").GetComponent<Image>().SetNativeSize();
+								item.transform.Find(slot + "/ItemImage").GetComponent<Image>().sprite = spr.GetComponent<SpriteRenderer>().sprite;
+								item.transform.Find(slot + "/ItemImage").GetComponent<Image>().SetNativeSize();
 							}
 						});
-						item.transform.Find($"{_i}/Image/Text").GetComponent<Text>().text = l[1].ToString();
+						item.transform.Find($"{slot}/Image/Text").GetComponent<Text>().text = l[1].ToString();
 						s++;
 					}	
 				}

@@ -21,7 +21,7 @@ namespace MeldaVex.UI
 		[TransformPath("MailDetails")]                  public Transform     MailDetailsTrans;
 		[TransformPath("MailDetails/Description")]      public Text          Details_Description;
 		[TransformPath("MailDetails/BtnGet")]           public Button        BtnDetailsGet;
-		[TransformPath("MailDetails/BtnClose")]      public Button        BtnDetaisClose;
+		[TransformPath("MailDetails/BtnClose")]      public Button        BtnDetailsClose;
 		[TransformPath("MailDetails/ScrollViewItems")]  public LoopListView2 DetailsLoopListView2;
 
 		private bool               _isLoopListViewInit = false;
@@ -71,8 +71,8 @@ namespace MeldaVex.UI
 				BDebug.Log("Click the mail:" + mail.MailId.ToString());
 				// The shared details close button is rebound to the mail last clicked, so closing
 				// marks only that one read.
-				BtnDetaisClose.onClick.RemoveAllListeners();
-				BtnDetaisClose.onClick.AddListener(() =>
+				BtnDetailsClose.onClick.RemoveAllListeners();
+				BtnDetailsClose.onClick.AddListener(() =>
 				{
 					MailDetailsTrans.gameObject.SetActive(false);
 					// Sets IsRead only on the local copy and this row; nothing is sent to the
