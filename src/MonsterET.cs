@@ -124,7 +124,7 @@ namespace ETHotfix
                 () => { characterBody.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.1f); });
         }
 
-        public Vector3 Postion
+        public Vector3 Position
         {
             get { return GameObject.transform.position; }
             set { GameObject.transform.position = value; }

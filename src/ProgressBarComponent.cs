@@ -52,7 +52,7 @@ namespace ETHotfix
         /// This moves the entity's holder object, which carries the pooled bar as a child, not the
         /// pooled object itself.
         /// </summary>
-        public Vector3 Postion
+        public Vector3 Position
         {
             get { return GameObject.transform.position; }
             set { GameObject.transform.position = value; }

@@ -342,29 +342,29 @@ namespace ETHotfix
         /// </summary>
         private bool IsInClickArea(Transform backGround,bool iscircle=false)
         {
-            Vector2 starPos = Vector2.zero;
+            Vector2 mousePos = Vector2.zero;
             // The tap position is converted into the same canvas-local space that SetClickArea
             // used for _Center.
             RectTransformUtility.ScreenPointToLocalPointInRectangle(GameCanvas.transform as RectTransform,
-                Input.mousePosition, GameCanvas.worldCamera, out starPos);
+                Input.mousePosition, GameCanvas.worldCamera, out mousePos);
             Material mat = backGround.GetComponent<Image>().material;
             Vector4 center = mat.GetVector("_Center");
             if (iscircle)
             {
-                float bland = mat.GetFloat("_Slider");
+                float slider = mat.GetFloat("_Slider");
 
-                var centralLeft = center.x - bland;
-                var centralRight = center.x + bland;
-                var centralTop = center.y + bland;
-                var centralBottom = center.y - bland;
+                var centralLeft = center.x - slider;
+                var centralRight = center.x + slider;
+                var centralTop = center.y + slider;
+                var centralBottom = center.y - slider;
 
-                Debug.Log("鼠标的x:" + starPos.x + "鼠标的y:" + starPos.y);
+                Debug.Log("鼠标的x:" + mousePos.x + "鼠标的y:" + mousePos.y);
                 Debug.Log("x:[" + centralLeft + "," + centralRight + "],    y:[" + centralBottom + "," +
                           centralTop + "]");
 
                 // Strict inequalities are used, so a tap exactly on the edge counts as outside.
-                if (starPos.x > centralLeft && starPos.x < centralRight && starPos.y > centralBottom &&
-                    starPos.y < centralTop)
+                if (mousePos.x > centralLeft && mousePos.x < centralRight && mousePos.y > centralBottom &&
+                    mousePos.y < centralTop)
                 {
                     return true;
                 }
@@ -377,8 +377,8 @@ namespace ETHotfix
                 var centralRight = center.x + slidex;
                 var centralTop = center.y + slidey;
                 var centralBottom = center.y - slidey;
-                if (starPos.x > centralLeft && starPos.x < centralRight && starPos.y > centralBottom &&
-                    starPos.y < centralTop)
+                if (mousePos.x > centralLeft && mousePos.x < centralRight && mousePos.y > centralBottom &&
+                    mousePos.y < centralTop)
                 {
                     return true;
                 }
