@@ -1,8 +1,7 @@
 namespace BDFramework.UI
 {
     /// <summary>
-    /// Window ids. The numbered ones are posted as ints on the ChangeWindow service; two names
-    /// for one window share one value.
+    /// Window ids. The numbered ones are posted as ints on the ChangeWindow service.
     /// </summary>
     public enum WinEnum
     {
