@@ -227,8 +227,8 @@ namespace ETHotfix
             var pipe = DataListenerServer.GetService("ChangeWindow");
             DataListenerTools.AddData(pipe, Msg.ChangeWindow);
             DataListenerTools.SetData(pipe, Msg.ChangeWindow, (int)WinEnum.Win_Exchange);
-            // Besides posting its value, this button also opens the exchange window directly in the center
-            // layer.
+            // Besides posting its value, this button also opens the exchange window directly in the
+            // center layer.
             UIManager.Inst.ShowWindow(WinEnum.Win_Exchange, false, UILayer.Center);
             SoundComponent.Instance.PlayClip("Prefabs/Audio/click", 0.6f);
         }
